@@ -1,0 +1,18 @@
+using System;
+
+namespace Neurotec.ClusterConfigurator.Manipulation
+{
+    /// <summary>
+    /// Type of the message that is generated while analyzing the model.
+    /// </summary>
+    public enum MessageType
+    {
+        /// <summary>
+        /// Warnings and errors come from checking the model, while Log carries plain progress
+        /// messages.
+        /// </summary>
+        Warning,
+        Error,
+        Log
+    }
+}
