@@ -4,6 +4,7 @@ using System.ComponentModel.Design.Serialization;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Drawing.Design;
+using Neurotec.ClusterConfigurator.Design;
 
 namespace Neurotec.ClusterConfigurator
 {

@@ -1,6 +1,6 @@
 using System;
 
-namespace Neurotec.ClusterConfigurator.InfoObjects
+namespace Neurotec.ClusterConfigurator.Model
 {
     /// <summary>
     /// Values are bit flags, so several outputs can be combined with bitwise OR; each new member
@@ -13,7 +13,7 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
         /// Zero means no output is selected and is the result of clearing every flag.
         /// </summary>
         none = 0,
-        stdout = 1,
+        Stdout = 1,
         stderr = 2,
         syslog = 4,
         file = 8,

@@ -1,4 +1,4 @@
-namespace Neurotec.ClusterConfigurator.InfoObjects
+namespace Neurotec.ClusterConfigurator.Model
 {
     /// <summary>
     /// Each value pairs an operating system with a bitness, except MacOSX, which carries none.

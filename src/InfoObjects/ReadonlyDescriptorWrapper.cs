@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 
-namespace Neurotec.ClusterConfigurator.InfoObjects
+namespace Neurotec.ClusterConfigurator.ComponentModel
 {
 	/// <summary>
 	/// Property descriptor that defers everything to the wrapped descriptor except IsReadOnly. This

@@ -1,6 +1,6 @@
 using System;
 
-namespace Neurotec.ClusterConfigurator.Manipulation
+namespace Neurotec.ClusterConfigurator.Model
 {
     /// <summary>
     /// Type of the message that is generated while analyzing the model.
@@ -11,8 +11,8 @@ namespace Neurotec.ClusterConfigurator.Manipulation
         /// Warnings and errors come from checking the model, while Log carries plain progress
         /// messages.
         /// </summary>
-        Warning,
         Error,
+        Warning,
         Log
     }
 }
