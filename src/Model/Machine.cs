@@ -11,6 +11,7 @@ namespace Neurotec.ClusterConfigurator.Model
         private int _serverCount;
         private int _secondaryServerCount;
 
+        [DisplayName("CPU thread count")]
         public int CPUThreadCount
         {
             get { return _cpuThreadCount; }
@@ -27,6 +28,7 @@ namespace Neurotec.ClusterConfigurator.Model
         /// This makes the address visible in the property grid again, because ModelItem hides it.
         /// </summary>
         [Browsable(true)]
+        [DisplayName("Deployment address")]
         public override string DeploymentAddress
         {
             get { return base.DeploymentAddress; }

@@ -538,7 +538,7 @@ namespace Neurotec.ClusterConfigurator.Model
 		protected int _clientListenPort = 25452;
 		[Category("Client connection")]
 		[Description(ClientListenPortDescription)]
-		[DisplayName("Client connection port")]
+		[DisplayName("Client listen port")]
 		public int ClientListenPort
 		{
 			get

@@ -1,0 +1,176 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using Neurotec.ClusterConfigurator.Controls;
+using Neurotec.ClusterConfigurator.Model;
+
+namespace Neurotec.ClusterConfigurator.Forms
+{
+	/// <summary>
+	/// Main window: the cluster diagram, the machines, the advisor messages and a property grid for
+	/// the selected item, with the project commands in the menu.
+	/// </summary>
+	public partial class MainForm : Form
+	{
+		private ModelView _modelView;
+
+		public MainForm()
+		{
+			InitializeComponent();
+			foreach (TemplateProject template in TemplateProject.GetAvalableTemplates())
+			{
+				newToolStripMenuItem.DropDownItems.Add(template.Name, template.Image, NewFromTemplateClick).Tag = template;
+			}
+			SetModelView(new ModelView());
+		}
+
+		/// <summary>
+		/// Hands the project to every view and to the grid.
+		/// </summary>
+		private void SetModelView(ModelView modelView)
+		{
+			if (_modelView != null)
+			{
+				_modelView.PropertyChanged -= ModelViewPropertyChanged;
+			}
+			_modelView = modelView;
+			_modelView.PropertyChanged += ModelViewPropertyChanged;
+			clusterView.ModelView = modelView;
+			machinesView.ModelView = modelView;
+			messageView.ModelView = modelView;
+			ShowSelectedItem();
+		}
+
+		private void ModelViewPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "SelectedItem")
+			{
+				// The model may raise the change off the UI thread.
+				if (InvokeRequired)
+				{
+					BeginInvoke(new MethodInvoker(ShowSelectedItem));
+				}
+				else
+				{
+					ShowSelectedItem();
+				}
+			}
+		}
+
+		private void ShowSelectedItem()
+		{
+			propertyGrid.SelectedObject = PropertyGridAdapter.Instance.WrapModelItem(_modelView.SelectedItem, false);
+		}
+
+		private void MessageViewMessageActivated(object sender, EventArgs<AdvisorMessage> e)
+		{
+			AdvisorMessage message = e.Target;
+			if (message.RelatedObjects.Length > 0)
+			{
+				_modelView.SelectedItem = message.RelatedObjects[0];
+				if (message.TargetProperty != null && propertyGrid.SelectedGridItem != null)
+				{
+					GridItem root = propertyGrid.SelectedGridItem;
+					while (root.Parent != null)
+					{
+						root = root.Parent;
+					}
+					GridItem target = FindGridItem(root, message.TargetProperty);
+					if (target != null)
+					{
+						propertyGrid.SelectedGridItem = target;
+					}
+				}
+			}
+		}
+
+		private static GridItem FindGridItem(GridItem item, string label)
+		{
+			if (item.Label == label)
+			{
+				return item;
+			}
+			foreach (GridItem child in item.GridItems)
+			{
+				GridItem found = FindGridItem(child, label);
+				if (found != null)
+				{
+					return found;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Runs a command and shows its error, if any, to the user.
+		/// </summary>
+		private static void Execute(MethodInvoker command)
+		{
+			try
+			{
+				command();
+			}
+			catch (Exception ex)
+			{
+				Utilities.ShowError(ex);
+			}
+		}
+
+		private void NewEmptyClick(object sender, EventArgs e)
+		{
+			SetModelView(new ModelView());
+		}
+
+		private void NewFromTemplateClick(object sender, EventArgs e)
+		{
+			Execute(() => SetModelView(ModelView.Create(((TemplateProject)((ToolStripItem)sender).Tag).Template)));
+		}
+
+		private void OpenClick(object sender, EventArgs e)
+		{
+			if (openFileDialog.ShowDialog(this) == DialogResult.OK)
+			{
+				Execute(() => SetModelView(ModelView.Load(openFileDialog.FileName)));
+			}
+		}
+
+		private void SaveClick(object sender, EventArgs e)
+		{
+			if (string.IsNullOrEmpty(_modelView.FileName))
+			{
+				SaveAsClick(sender, e);
+			}
+			else
+			{
+				Execute(_modelView.Save);
+			}
+		}
+
+		private void SaveAsClick(object sender, EventArgs e)
+		{
+			if (saveFileDialog.ShowDialog(this) == DialogResult.OK)
+			{
+				Execute(() =>
+				{
+					_modelView.FileName = saveFileDialog.FileName;
+					_modelView.Save();
+				});
+			}
+		}
+
+		private void DeployClick(object sender, EventArgs e)
+		{
+			Execute(_modelView.DeployBinaries);
+		}
+
+		private void AddAcceleratorClick(object sender, EventArgs e)
+		{
+			Execute(() => _modelView.AddNewAccelerator());
+		}
+
+		private void ExitClick(object sender, EventArgs e)
+		{
+			Close();
+		}
+	}
+}
