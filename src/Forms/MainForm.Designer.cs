@@ -201,6 +201,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.propertyGrid.Name = "propertyGrid";
 			this.propertyGrid.Size = new System.Drawing.Size(300, 637);
 			this.propertyGrid.TabIndex = 0;
+			this.propertyGrid.SelectedObjectsChanged += new System.EventHandler(this.PropertyGridSelectedObjectsChanged);
 			// 
 			// openFileDialog
 			// 

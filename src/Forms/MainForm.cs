@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 using Neurotec.ClusterConfigurator.Controls;
 using Neurotec.ClusterConfigurator.Model;
@@ -13,6 +15,9 @@ namespace Neurotec.ClusterConfigurator.Forms
 	public partial class MainForm : Form
 	{
 		private ModelView _modelView;
+		private IEnumerable<ModelItem> _gridItems = new ModelItem[0];
+		private bool _gridSimple;
+		private bool _wrapping;
 
 		public MainForm()
 		{
@@ -59,7 +64,34 @@ namespace Neurotec.ClusterConfigurator.Forms
 
 		private void ShowSelectedItem()
 		{
-			propertyGrid.SelectedObject = PropertyGridAdapter.Instance.WrapModelItem(_modelView.SelectedItem, false);
+			ShowInGrid(new ModelItem[] { _modelView.SelectedItem }, false);
+		}
+
+		private void ShowInGrid(IEnumerable<ModelItem> items, bool simple)
+		{
+			_gridItems = items;
+			_gridSimple = simple;
+			_wrapping = true;
+			try
+			{
+				propertyGrid.SelectedObjects = items.Where(x => x != null).Select(x => PropertyGridAdapter.Instance.WrapModelItem(x, simple)).ToArray();
+			}
+			finally
+			{
+				_wrapping = false;
+			}
+		}
+
+		/// <summary>
+		/// Mono's grid puts the property owners in place of the wrappers it was given and refreshes
+		/// from them (when a dialog opens, for instance); the wrappers are shown again.
+		/// </summary>
+		private void PropertyGridSelectedObjectsChanged(object sender, EventArgs e)
+		{
+			if (!_wrapping)
+			{
+				ShowInGrid(_gridItems, _gridSimple);
+			}
 		}
 
 		private void MessageViewMessageActivated(object sender, EventArgs<AdvisorMessage> e)
