@@ -70,6 +70,106 @@ namespace Neurotec.ClusterConfigurator.Tests
 		}
 	}
 
+	public class ProjectJobTests
+	{
+		[Fact]
+		public void SaveIsRefusedWhileAnErrorStands()
+		{
+			ModelView model = new ModelView() { FileName = Path.Combine(TestFolder.Create(), "errors.xml") };
+			Server server = model.AddNewAccelerator();
+			server.ClientListenPort = server.AdminListenPort;
+			Assert.Contains(model.Messages, x => x.Type == MessageType.Error && x.TargetProperty == "Administrative listen port");
+			Assert.Equal("Can not save project with errors", Assert.Throws<InvalidOperationException>(() => model.Save()).Message);
+			Assert.False(File.Exists(model.FileName));
+
+			server.ClientListenPort = server.AdminListenPort + 1;
+			Assert.Empty(model.Messages);
+			model.Save();
+			Assert.True(File.Exists(model.FileName));
+		}
+
+		[Fact]
+		public void DeployNeedsASavedUnchangedProject()
+		{
+			ModelView model = new ModelView();
+			Server server = model.AddNewAccelerator();
+			Assert.Throws<InvalidOperationException>(() => model.DeployBinaries());
+
+			model.FileName = Path.Combine(TestFolder.Create(), "deploy.xml");
+			model.Save();
+			model.DeployBinaries();
+			string folder = Path.Combine(Path.GetDirectoryName(model.FileName), "deploy.deploy", server.DeploymentAddress);
+			Assert.True(File.Exists(Path.Combine(folder, "ServerConfig.txt")));
+			Assert.True(File.Exists(Path.Combine(folder, "NodeConfig.txt")));
+
+			server.MaxTaskCount = 10;
+			Assert.Throws<InvalidOperationException>(() => model.DeployBinaries());
+		}
+
+		[Fact]
+		public void NodeDroppedOnAnAcceleratorMakesItsServerAdditionalUntilDisconnected()
+		{
+			ModelView model = new ModelView();
+			Server primary = model.AddNewAccelerator();
+			Server other = model.AddNewAccelerator();
+			Assert.True(model.CanConnectTo(other.Node, primary));
+			model.ConnectTo(other.Node, primary);
+			Assert.True(other.IsAdditional);
+			Assert.Same(primary, other.Owner);
+			Assert.Contains(other, model.AdditionalServers);
+			Assert.DoesNotContain(other, model.Servers);
+			Assert.Equal(primary.DeploymentAddress, other.Node.ServerAddress);
+			Assert.Equal(primary.JoinListenPort, other.Node.ServerPort);
+
+			model.Disconnect(other);
+			Assert.False(other.IsAdditional);
+			Assert.Null(other.Owner);
+			Assert.Contains(other, model.Servers);
+			Assert.Empty(primary.AdditionalServers);
+		}
+
+		[Fact]
+		public void ServerDroppedOnAServerBecomesParallelUntilDisconnected()
+		{
+			ModelView model = new ModelView();
+			Server primary = model.AddNewAccelerator();
+			Server other = model.AddNewAccelerator();
+			model.ConnectTo(other, primary);
+			Assert.True(other.IsParallel && other.IsAccelerator && other.ParallelMode);
+			Assert.Equal(primary.DeploymentAddress, other.ParallelConnectToAddr);
+			Assert.Equal(primary.AdminListenPort, other.ParallelConnectToPort);
+			Assert.Contains(other, primary.ParallelServers);
+			Assert.False(model.CanConnectTo(primary, other));
+
+			model.Disconnect(other);
+			Assert.True(other.IsPrimary);
+			Assert.False(other.ParallelMode);
+			Assert.Empty(model.ParallelServers);
+		}
+
+		[Fact]
+		public void ServerMenuAddsAndRemovesAccelerators()
+		{
+			ModelView model = new ModelView();
+			Server primary = model.AddNewAccelerator();
+			Server additional = model.AddAdditionalAccelerator();
+			model.SelectedItem = primary;
+			Server parallel = model.AddParallelAccelerator();
+			Assert.Same(primary, additional.Owner);
+			Assert.Same(primary, parallel.Owner);
+			Assert.Equal(3, model.Machines.Count);
+
+			model.SelectedItem = parallel;
+			Assert.False(model.CanAddParallelAccelerator);
+			Assert.Throws<InvalidOperationException>(() => model.AddParallelAccelerator());
+			model.RemoveSelected();
+			Assert.Empty(primary.ParallelServers);
+			Assert.DoesNotContain(parallel, model.Servers);
+			Assert.Equal(2, model.Machines.Count);
+			Assert.Null(model.SelectedItem);
+		}
+	}
+
 	static class TestFolder
 	{
 		public static string Create()
