@@ -27,6 +27,8 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.exitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.acceleratorsToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.addAcceleratorToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.addFromApplianceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.backupToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.splitMain = new System.Windows.Forms.SplitContainer();
 			this.splitDiagram = new System.Windows.Forms.SplitContainer();
 			this.clusterView = new Neurotec.ClusterConfigurator.Controls.ClusterViewControl();
@@ -123,7 +125,9 @@ namespace Neurotec.ClusterConfigurator.Forms
 			// acceleratorsToolStripMenuItem
 			// 
 			this.acceleratorsToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
-			this.addAcceleratorToolStripMenuItem});
+			this.addAcceleratorToolStripMenuItem,
+			this.addFromApplianceToolStripMenuItem,
+			this.backupToolStripMenuItem});
 			this.acceleratorsToolStripMenuItem.Name = "acceleratorsToolStripMenuItem";
 			this.acceleratorsToolStripMenuItem.Text = "&Accelerators";
 			// 
@@ -132,6 +136,18 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.addAcceleratorToolStripMenuItem.Name = "addAcceleratorToolStripMenuItem";
 			this.addAcceleratorToolStripMenuItem.Text = "Add accelerator";
 			this.addAcceleratorToolStripMenuItem.Click += new System.EventHandler(this.AddAcceleratorClick);
+			// 
+			// addFromApplianceToolStripMenuItem
+			// 
+			this.addFromApplianceToolStripMenuItem.Name = "addFromApplianceToolStripMenuItem";
+			this.addFromApplianceToolStripMenuItem.Text = "Add accelerator from appliance...";
+			this.addFromApplianceToolStripMenuItem.Click += new System.EventHandler(this.AddFromApplianceClick);
+			// 
+			// backupToolStripMenuItem
+			// 
+			this.backupToolStripMenuItem.Name = "backupToolStripMenuItem";
+			this.backupToolStripMenuItem.Text = "Backup and restore...";
+			this.backupToolStripMenuItem.Click += new System.EventHandler(this.BackupClick);
 			// 
 			// splitMain
 			// 
@@ -250,6 +266,8 @@ namespace Neurotec.ClusterConfigurator.Forms
 		private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem acceleratorsToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem addAcceleratorToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem addFromApplianceToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem backupToolStripMenuItem;
 		private System.Windows.Forms.SplitContainer splitMain;
 		private System.Windows.Forms.SplitContainer splitDiagram;
 		private Neurotec.ClusterConfigurator.Controls.ClusterViewControl clusterView;

@@ -200,6 +200,35 @@ namespace Neurotec.ClusterConfigurator.Forms
 			Execute(() => _modelView.AddNewAccelerator());
 		}
 
+		private void AddFromApplianceClick(object sender, EventArgs e)
+		{
+			using (AcceleratorInfoDialog dialog = new AcceleratorInfoDialog())
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+				{
+					Execute(() => LongActionDialog.ShowDialog(this, "Downloading configuration ...",
+						new Func<string, string, string, Server>(_modelView.DownloadAcceleratorConfiguration), dialog.Address, dialog.UserName, dialog.Password));
+				}
+			}
+		}
+
+		/// <summary>
+		/// Accelerators whose configuration was restored are read again from their appliances.
+		/// </summary>
+		private void BackupClick(object sender, EventArgs e)
+		{
+			using (AcceleratorBackupForm form = new AcceleratorBackupForm())
+			{
+				form.ModelAccelerators = _modelView.Machines.OfType<AcceleratorMachine>().ToArray();
+				form.ShowDialog(this);
+				foreach (AcceleratorMachine machine in form.EditedAccelerators)
+				{
+					Execute(() => LongActionDialog.ShowDialog(this, "Downloading configuration ...",
+						new Action<AcceleratorMachine>(_modelView.DownloadAcceleratorConfiguration), machine));
+				}
+			}
+		}
+
 		private void ExitClick(object sender, EventArgs e)
 		{
 			Close();
