@@ -378,8 +378,8 @@ namespace Neurotec.ClusterConfigurator.Forms
 			else
 			{
 				_httpWebRequestStream.Write(initbuffer, 0, bytesProcessed);
-				_waitWriteEnd.ReleaseMutex();
 			}
+			_waitWriteEnd.ReleaseMutex();
 		}
 
 		private static int Upload(string server, string user, string password, string resource, string filename)

@@ -13,7 +13,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Neurotec.ClusterConfigurator.Model;
 
-namespace Appliance
+namespace Stubs
 {
 	public class Appliance
 	{
@@ -36,11 +36,14 @@ namespace Appliance
 			_edition = edition;
 			_version = version;
 			StateFolder = stateFolder;
+			Address = "127.0.0.1:" + port;
 			Directory.CreateDirectory(stateFolder);
 			_listener.Prefixes.Add(string.Format("http://127.0.0.1:{0}/", port));
 		}
 
 		public string StateFolder { get; private set; }
+
+		public string Address { get; private set; }
 
 		public void Start()
 		{

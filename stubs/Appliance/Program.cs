@@ -2,7 +2,7 @@
 using System;
 using System.Threading;
 
-namespace Appliance
+namespace Stubs
 {
 	static class Program
 	{
@@ -25,7 +25,7 @@ namespace Appliance
 			}
 			Appliance appliance = new Appliance(port, user, password, edition, version, state ?? "appliance-" + port);
 			appliance.Start();
-			Console.WriteLine("Appliance stand-in ({0} Edition {1}) at 127.0.0.1:{2}, state in {3}", edition, version, port, appliance.StateFolder);
+			Console.WriteLine("Appliance stand-in ({0} Edition {1}) at {2}, state in {3}", edition, version, appliance.Address, appliance.StateFolder);
 			Thread.Sleep(Timeout.Infinite);
 		}
 	}
