@@ -29,6 +29,19 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.addAcceleratorToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.addFromApplianceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.backupToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.serviceToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.clusterServerToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.clusterNodeToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.serverToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.serviceSeparator = new System.Windows.Forms.ToolStripSeparator();
+			this.serviceSaveToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.serviceRunToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.serviceDefaultToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.defaultDatabaseToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.sqliteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.odbcToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.gridMenu = new System.Windows.Forms.ContextMenuStrip();
+			this.defaultValueToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.splitMain = new System.Windows.Forms.SplitContainer();
 			this.splitDiagram = new System.Windows.Forms.SplitContainer();
 			this.clusterView = new Neurotec.ClusterConfigurator.Controls.ClusterViewControl();
@@ -54,7 +67,8 @@ namespace Neurotec.ClusterConfigurator.Forms
 			// 
 			this.menuStrip.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
 			this.fileToolStripMenuItem,
-			this.acceleratorsToolStripMenuItem});
+			this.acceleratorsToolStripMenuItem,
+			this.serviceToolStripMenuItem});
 			this.menuStrip.Location = new System.Drawing.Point(0, 0);
 			this.menuStrip.Name = "menuStrip";
 			this.menuStrip.Size = new System.Drawing.Size(984, 24);
@@ -72,6 +86,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.exitToolStripMenuItem});
 			this.fileToolStripMenuItem.Name = "fileToolStripMenuItem";
 			this.fileToolStripMenuItem.Text = "&File";
+			this.fileToolStripMenuItem.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.ProjectMenuItemClicked);
 			// 
 			// newToolStripMenuItem
 			// 
@@ -130,6 +145,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.backupToolStripMenuItem});
 			this.acceleratorsToolStripMenuItem.Name = "acceleratorsToolStripMenuItem";
 			this.acceleratorsToolStripMenuItem.Text = "&Accelerators";
+			this.acceleratorsToolStripMenuItem.DropDownItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.ProjectMenuItemClicked);
 			// 
 			// addAcceleratorToolStripMenuItem
 			// 
@@ -148,6 +164,94 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.backupToolStripMenuItem.Name = "backupToolStripMenuItem";
 			this.backupToolStripMenuItem.Text = "Backup and restore...";
 			this.backupToolStripMenuItem.Click += new System.EventHandler(this.BackupClick);
+			// 
+			// serviceToolStripMenuItem
+			// 
+			this.serviceToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.clusterServerToolStripMenuItem,
+			this.clusterNodeToolStripMenuItem,
+			this.serverToolStripMenuItem,
+			this.serviceSeparator,
+			this.serviceSaveToolStripMenuItem,
+			this.serviceRunToolStripMenuItem,
+			this.serviceDefaultToolStripMenuItem,
+			this.defaultDatabaseToolStripMenuItem});
+			this.serviceToolStripMenuItem.Name = "serviceToolStripMenuItem";
+			this.serviceToolStripMenuItem.Text = "&Local service";
+			// 
+			// clusterServerToolStripMenuItem
+			// 
+			this.clusterServerToolStripMenuItem.Name = "clusterServerToolStripMenuItem";
+			this.clusterServerToolStripMenuItem.Text = "Cluster server";
+			this.clusterServerToolStripMenuItem.Click += new System.EventHandler(this.LoadClusterServerClick);
+			// 
+			// clusterNodeToolStripMenuItem
+			// 
+			this.clusterNodeToolStripMenuItem.Name = "clusterNodeToolStripMenuItem";
+			this.clusterNodeToolStripMenuItem.Text = "Cluster node";
+			this.clusterNodeToolStripMenuItem.Click += new System.EventHandler(this.LoadClusterNodeClick);
+			// 
+			// serverToolStripMenuItem
+			// 
+			this.serverToolStripMenuItem.Name = "serverToolStripMenuItem";
+			this.serverToolStripMenuItem.Text = "Server";
+			this.serverToolStripMenuItem.Click += new System.EventHandler(this.LoadServerClick);
+			// 
+			// serviceSeparator
+			// 
+			this.serviceSeparator.Name = "serviceSeparator";
+			// 
+			// serviceSaveToolStripMenuItem
+			// 
+			this.serviceSaveToolStripMenuItem.Name = "serviceSaveToolStripMenuItem";
+			this.serviceSaveToolStripMenuItem.Text = "Save";
+			this.serviceSaveToolStripMenuItem.Click += new System.EventHandler(this.ServiceSaveClick);
+			// 
+			// serviceRunToolStripMenuItem
+			// 
+			this.serviceRunToolStripMenuItem.Name = "serviceRunToolStripMenuItem";
+			this.serviceRunToolStripMenuItem.Text = "Run";
+			this.serviceRunToolStripMenuItem.Click += new System.EventHandler(this.ServiceRunClick);
+			// 
+			// serviceDefaultToolStripMenuItem
+			// 
+			this.serviceDefaultToolStripMenuItem.Name = "serviceDefaultToolStripMenuItem";
+			this.serviceDefaultToolStripMenuItem.Text = "Restore defaults";
+			this.serviceDefaultToolStripMenuItem.Click += new System.EventHandler(this.ServiceDefaultClick);
+			// 
+			// defaultDatabaseToolStripMenuItem
+			// 
+			this.defaultDatabaseToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.sqliteToolStripMenuItem,
+			this.odbcToolStripMenuItem});
+			this.defaultDatabaseToolStripMenuItem.Enabled = false;
+			this.defaultDatabaseToolStripMenuItem.Name = "defaultDatabaseToolStripMenuItem";
+			this.defaultDatabaseToolStripMenuItem.Text = "Default database";
+			// 
+			// sqliteToolStripMenuItem
+			// 
+			this.sqliteToolStripMenuItem.Name = "sqliteToolStripMenuItem";
+			this.sqliteToolStripMenuItem.Text = "SQLite";
+			this.sqliteToolStripMenuItem.Click += new System.EventHandler(this.DefaultSQLiteClick);
+			// 
+			// odbcToolStripMenuItem
+			// 
+			this.odbcToolStripMenuItem.Name = "odbcToolStripMenuItem";
+			this.odbcToolStripMenuItem.Text = "ODBC";
+			this.odbcToolStripMenuItem.Click += new System.EventHandler(this.DefaultODBCClick);
+			// 
+			// gridMenu
+			// 
+			this.gridMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			this.defaultValueToolStripMenuItem});
+			this.gridMenu.Name = "gridMenu";
+			this.gridMenu.Opening += new System.ComponentModel.CancelEventHandler(this.GridMenuOpening);
+			// 
+			// defaultValueToolStripMenuItem
+			// 
+			this.defaultValueToolStripMenuItem.Name = "defaultValueToolStripMenuItem";
+			this.defaultValueToolStripMenuItem.Text = "Default value";
+			this.defaultValueToolStripMenuItem.Click += new System.EventHandler(this.DefaultValueClick);
 			// 
 			// splitMain
 			// 
@@ -212,6 +316,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			// 
 			// propertyGrid
 			// 
+			this.propertyGrid.ContextMenuStrip = this.gridMenu;
 			this.propertyGrid.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.propertyGrid.Location = new System.Drawing.Point(0, 0);
 			this.propertyGrid.Name = "propertyGrid";
@@ -268,6 +373,19 @@ namespace Neurotec.ClusterConfigurator.Forms
 		private System.Windows.Forms.ToolStripMenuItem addAcceleratorToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem addFromApplianceToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem backupToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem serviceToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem clusterServerToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem clusterNodeToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem serverToolStripMenuItem;
+		private System.Windows.Forms.ToolStripSeparator serviceSeparator;
+		private System.Windows.Forms.ToolStripMenuItem serviceSaveToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem serviceRunToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem serviceDefaultToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem defaultDatabaseToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem sqliteToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem odbcToolStripMenuItem;
+		private System.Windows.Forms.ContextMenuStrip gridMenu;
+		private System.Windows.Forms.ToolStripMenuItem defaultValueToolStripMenuItem;
 		private System.Windows.Forms.SplitContainer splitMain;
 		private System.Windows.Forms.SplitContainer splitDiagram;
 		private Neurotec.ClusterConfigurator.Controls.ClusterViewControl clusterView;

@@ -15,6 +15,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 	public partial class MainForm : Form
 	{
 		private ModelView _modelView;
+		private SimpleModelView _simpleModelView = new SimpleModelView();
 		private IEnumerable<ModelItem> _gridItems = new ModelItem[0];
 		private bool _gridSimple;
 		private bool _wrapping;
@@ -22,11 +23,15 @@ namespace Neurotec.ClusterConfigurator.Forms
 		public MainForm()
 		{
 			InitializeComponent();
+			// Mono's grid brings a menu of its own, which would hide gridMenu.
+			propertyGrid.ContextMenu = null;
 			foreach (TemplateProject template in TemplateProject.GetAvalableTemplates())
 			{
 				newToolStripMenuItem.DropDownItems.Add(template.Name, template.Image, NewFromTemplateClick).Tag = template;
 			}
 			SetModelView(new ModelView());
+			_simpleModelView.PropertyChanged += SimpleModelViewPropertyChanged;
+			_simpleModelView.RefreshSelected += (sender, e) => BeginInvoke(new MethodInvoker(ShowServiceItems));
 		}
 
 		/// <summary>
@@ -148,6 +153,14 @@ namespace Neurotec.ClusterConfigurator.Forms
 			}
 		}
 
+		/// <summary>
+		/// Any project command shows the project's selection in the grid again.
+		/// </summary>
+		private void ProjectMenuItemClicked(object sender, ToolStripItemClickedEventArgs e)
+		{
+			ShowSelectedItem();
+		}
+
 		private void NewEmptyClick(object sender, EventArgs e)
 		{
 			SetModelView(new ModelView());
@@ -228,6 +241,90 @@ namespace Neurotec.ClusterConfigurator.Forms
 				}
 			}
 		}
+
+		#region local service
+
+		private void SimpleModelViewPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "SelectedItems")
+			{
+				ShowServiceItems();
+			}
+			else if (e.PropertyName == "CanDefaultServerDb")
+			{
+				defaultDatabaseToolStripMenuItem.Enabled = _simpleModelView.CanDefaultServerDb;
+			}
+		}
+
+		private void ShowServiceItems()
+		{
+			ShowInGrid(_simpleModelView.SelectedItems ?? new ModelItem[0], true);
+		}
+
+		private void LoadClusterServerClick(object sender, EventArgs e)
+		{
+			Execute(() => _simpleModelView.Load(ModelItemType.ClusterServer));
+		}
+
+		private void LoadClusterNodeClick(object sender, EventArgs e)
+		{
+			Execute(() => _simpleModelView.Load(ModelItemType.ClusterNode));
+		}
+
+		private void LoadServerClick(object sender, EventArgs e)
+		{
+			Execute(() => _simpleModelView.Load(ModelItemType.Server));
+		}
+
+		private void ServiceSaveClick(object sender, EventArgs e)
+		{
+			Execute(_simpleModelView.Save);
+		}
+
+		private void ServiceRunClick(object sender, EventArgs e)
+		{
+			Execute(_simpleModelView.Run);
+		}
+
+		private void ServiceDefaultClick(object sender, EventArgs e)
+		{
+			Execute(_simpleModelView.Default);
+		}
+
+		private void DefaultSQLiteClick(object sender, EventArgs e)
+		{
+			Execute(() => _simpleModelView.DefaultServerDb(ServerSqlDriver.SQLite));
+		}
+
+		private void DefaultODBCClick(object sender, EventArgs e)
+		{
+			Execute(() => _simpleModelView.DefaultServerDb(ServerSqlDriver.ODBC));
+		}
+
+		/// <summary>
+		/// The grid's menu serves the local service only.
+		/// </summary>
+		private void GridMenuOpening(object sender, CancelEventArgs e)
+		{
+			e.Cancel = !_gridSimple || propertyGrid.SelectedGridItem == null || propertyGrid.SelectedGridItem.GridItemType != GridItemType.Property;
+		}
+
+		/// <summary>
+		/// The row stands for the same property of every item the grid shows.
+		/// </summary>
+		private void DefaultValueClick(object sender, EventArgs e)
+		{
+			string label = propertyGrid.SelectedGridItem.Label;
+			Execute(() =>
+			{
+				foreach (ModelItem item in _gridItems.ToArray())
+				{
+					_simpleModelView.DefaultProperty(item, label);
+				}
+			});
+		}
+
+		#endregion
 
 		private void ExitClick(object sender, EventArgs e)
 		{

@@ -744,7 +744,7 @@ namespace Neurotec.ClusterConfigurator.Model
 			sb.AppendLine("Node.BroadcastServerGroup = {0}", node.BroadcastServerGroup);
 			sb.AppendLine("Node.LicenseServer = {0}", node.LicenseServer);
 			sb.AppendLine("Node.LicensePort = {0}", node.LicensePort);
-			sb.AppendLine("Node.LoggingLevel = {0}", node.LogLevel);
+			sb.AppendLine("Node.LoggingLevel = {0}", (int)node.LogLevel);
 			sb.AppendLine("Node.EnableReconnectionLoop = {0}", node.EnableReconnectionLoop ? 1 : 0);
 			return sb.ToString();
 		}
