@@ -170,6 +170,25 @@ namespace Neurotec.ClusterConfigurator.Tests
 		}
 	}
 
+	public class NodeDeploymentTests
+	{
+		[Fact]
+		public void NodeIsDeployedOnTheMachinesLeftChecked()
+		{
+			ModelView model = new ModelView();
+			Server first = model.AddNewAccelerator();
+			Server second = model.AddNewAccelerator();
+			using (Neurotec.ClusterConfigurator.Forms.NodesDeploymentForm form = new Neurotec.ClusterConfigurator.Forms.NodesDeploymentForm())
+			{
+				form.Node = first.Node;
+				form.Machines = model.Machines;
+				Assert.Equal(new[] { first.Machine }, form.Machines);
+				model.DeployOnMachines(first.Node, model.Machines.ToArray());
+				Assert.Equal(new[] { first.Machine, second.Machine }, first.Node.Machines);
+			}
+		}
+	}
+
 	static class TestFolder
 	{
 		public static string Create()
