@@ -22,6 +22,9 @@ namespace Stubs
 		public const string DatabaseFile = "database.db";
 		private const string VersionGroup = @"(\d+\.\d+)";
 		private static readonly Encoding Latin1 = Encoding.GetEncoding(28591);
+		private static readonly string[] ConfigurationFiles = { ServerFile, NodeFile };
+		private static readonly string[] DatabaseFiles = { DatabaseFile };
+		private static readonly string Banner = ReadVersionBanner();
 
 		private readonly HttpListener _listener = new HttpListener();
 		private readonly string _user;
@@ -60,7 +63,7 @@ namespace Stubs
 		/// The words before the version on the front page, read from the configurator's own version
 		/// check, so that the two always agree.
 		/// </summary>
-		public static string ReadVersionBanner()
+		private static string ReadVersionBanner()
 		{
 			MethodInfo check = typeof(ModelView).GetMethod("CheckAcceleratorVersions", BindingFlags.NonPublic | BindingFlags.Instance);
 			byte[] il = check.GetMethodBody().GetILAsByteArray();
@@ -115,7 +118,7 @@ namespace Stubs
 			switch (request.Url.AbsolutePath)
 			{
 				case "/":
-					Answer(response, 200, string.Format("<html><body><h1>{0} Edition</h1><p>{1} {2}</p></body></html>", _edition, ReadVersionBanner(), _version));
+					Answer(response, 200, string.Format("<html><body><h1>{0} Edition</h1><p>{1} {2}</p></body></html>", _edition, Banner, _version));
 					break;
 				case "/config.php":
 					if (query == "get_server" || query == "get_node")
@@ -138,14 +141,14 @@ namespace Stubs
 					Answer(response, 200, "Configuration saved.");
 					break;
 				case "/download_log.php":
-					byte[] archive = Pack(query == "a=5" ? new[] { DatabaseFile } : new[] { ServerFile, NodeFile });
+					byte[] archive = Pack(query == "a=5" ? DatabaseFiles : ConfigurationFiles);
 					response.ContentType = "application/x-gzip";
 					response.OutputStream.Write(archive, 0, archive.Length);
 					response.Close();
 					break;
 				case "/cgi-bin/cfg-restore.cgi":
 				case "/cgi-bin/db-restore.cgi":
-					string[] names = request.Url.AbsolutePath.Contains("db") ? new[] { DatabaseFile } : new[] { ServerFile, NodeFile };
+					string[] names = request.Url.AbsolutePath.Contains("db") ? DatabaseFiles : ConfigurationFiles;
 					Dictionary<string, byte[]> restored = Unpack(ReadParts(request)["file"]);
 					foreach (string name in names)
 					{
