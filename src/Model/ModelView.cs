@@ -1153,13 +1153,19 @@ namespace Neurotec.ClusterConfigurator.Model
 
 			target.Type = (target.Type & ServerType.Accelerator) | ServerType.Parallel;
 
-			primary.ParallelServers.Add(target);
+			if (!primary.ParallelServers.Contains(target))
+			{
+				primary.ParallelServers.Add(target);
+			}
 			target.ParallelMode = true;
 
 			target.ParallelConnectToAddr = primary.DeploymentAddress;
 			target.ParallelConnectToPort = primary.AdminListenPort;
 			target.Owner = primary;
-			ParallelServers.Add(target);
+			if (!ParallelServers.Contains(target))
+			{
+				ParallelServers.Add(target);
+			}
 		}
 
 		/// <summary>
@@ -1180,8 +1186,14 @@ namespace Neurotec.ClusterConfigurator.Model
 				target.JoinListenPort = GetNextFreePort(machine, accelerator.JoinListenPort);
 				target.MonitorListenPort = GetNextFreePort(machine, accelerator.MonitorListenPort);
 			}
-			accelerator.AdditionalServers.Add(target);
-			AdditionalServers.Add(target);
+			if (!accelerator.AdditionalServers.Contains(target))
+			{
+				accelerator.AdditionalServers.Add(target);
+			}
+			if (!AdditionalServers.Contains(target))
+			{
+				AdditionalServers.Add(target);
+			}
 			// Removing from Servers happens after adding to AdditionalServers. The collection
 			// events in between see the server in both.
 			Servers.Remove(target);
@@ -1860,6 +1872,10 @@ namespace Neurotec.ClusterConfigurator.Model
 				if (AdditionalServers.Remove(target))
 				{
 					Servers.Add(target);
+					target.Node.ServerAddress = target.Machine.DeploymentAddress;
+					target.Node.MonitorListenAddr = target.Machine.DeploymentAddress;
+					target.Node.ServerPort = target.JoinListenPort;
+					target.Node.MonitorListenPort = target.MonitorListenPort;
 				}
 				target.ParallelMode = false;
 				target.SecondaryMode = false;

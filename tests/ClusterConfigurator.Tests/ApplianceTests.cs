@@ -159,6 +159,33 @@ namespace Neurotec.ClusterConfigurator.Tests
 		}
 
 		[Fact]
+		public void RefreshOfLinkedAcceleratorsKeepsEachListedOnce()
+		{
+			Appliance primary = Start();
+			Appliance additional = Start(node: "Node.ServerAddr = " + primary.Address + "\n");
+			Appliance parallel = Start(server: "Server.ParallelMode = 1\nServer.ParallelConnectToAddress = " + primary.Address + "\n");
+			try
+			{
+				ModelView model = new ModelView();
+				Server owner = model.DownloadAcceleratorConfiguration(primary.Address, "Admin", Password);
+				Server first = model.DownloadAcceleratorConfiguration(additional.Address, "Admin", Password);
+				Server second = model.DownloadAcceleratorConfiguration(parallel.Address, "Admin", Password);
+				model.DownloadAcceleratorConfiguration((AcceleratorMachine)first.Machine);
+				model.DownloadAcceleratorConfiguration((AcceleratorMachine)second.Machine);
+				Assert.Same(first, owner.AdditionalServers.Single());
+				Assert.Same(first, model.AdditionalServers.Single());
+				Assert.Same(second, owner.ParallelServers.Single());
+				Assert.Same(second, model.ParallelServers.Single());
+			}
+			finally
+			{
+				primary.Stop();
+				additional.Stop();
+				parallel.Stop();
+			}
+		}
+
+		[Fact]
 		public void BackupRestoresTheConfigurationAndDatabase()
 		{
 			Appliance appliance = Start(server: "Server.ClientListenPort = 26001\n");

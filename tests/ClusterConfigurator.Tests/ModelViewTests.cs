@@ -129,6 +129,19 @@ namespace Neurotec.ClusterConfigurator.Tests
 		}
 
 		[Fact]
+		public void DisconnectedAdditionalSavesANodeThatJoinsItsOwnServer()
+		{
+			ModelView model = new ModelView() { FileName = Path.Combine(TestFolder.Create(), "disconnect.xml") };
+			Server primary = model.AddNewAccelerator();
+			Server other = model.AddAdditionalAccelerator();
+			model.Disconnect(other);
+			model.Save();
+			string config = File.ReadAllText(Path.Combine(Path.GetDirectoryName(model.FileName), "disconnect.configs", other.DeploymentAddress, "NodeConfig.txt"));
+			Assert.Contains("Node.ServerAddr = " + other.DeploymentAddress + Environment.NewLine, config);
+			Assert.Contains("Node.ServerPort = " + other.JoinListenPort + Environment.NewLine, config);
+		}
+
+		[Fact]
 		public void ServerDroppedOnAServerBecomesParallelUntilDisconnected()
 		{
 			ModelView model = new ModelView();
