@@ -40,6 +40,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.defaultDatabaseToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.sqliteToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.odbcToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.serviceAdvancedToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.gridMenu = new System.Windows.Forms.ContextMenuStrip();
 			this.defaultValueToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.splitMain = new System.Windows.Forms.SplitContainer();
@@ -49,6 +50,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.machinesView = new Neurotec.ClusterConfigurator.Controls.MachinesViewControl();
 			this.messageView = new Neurotec.ClusterConfigurator.Controls.MessageViewControl();
 			this.propertyGrid = new System.Windows.Forms.PropertyGrid();
+			this.itemComboBox = new System.Windows.Forms.ComboBox();
 			this.openFileDialog = new System.Windows.Forms.OpenFileDialog();
 			this.saveFileDialog = new System.Windows.Forms.SaveFileDialog();
 			this.menuStrip.SuspendLayout();
@@ -175,7 +177,8 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.serviceSaveToolStripMenuItem,
 			this.serviceRunToolStripMenuItem,
 			this.serviceDefaultToolStripMenuItem,
-			this.defaultDatabaseToolStripMenuItem});
+			this.defaultDatabaseToolStripMenuItem,
+			this.serviceAdvancedToolStripMenuItem});
 			this.serviceToolStripMenuItem.Name = "serviceToolStripMenuItem";
 			this.serviceToolStripMenuItem.Text = "&Local service";
 			// 
@@ -240,6 +243,13 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.odbcToolStripMenuItem.Text = "ODBC";
 			this.odbcToolStripMenuItem.Click += new System.EventHandler(this.DefaultODBCClick);
 			// 
+			// serviceAdvancedToolStripMenuItem
+			// 
+			this.serviceAdvancedToolStripMenuItem.CheckOnClick = true;
+			this.serviceAdvancedToolStripMenuItem.Name = "serviceAdvancedToolStripMenuItem";
+			this.serviceAdvancedToolStripMenuItem.Text = "Advanced";
+			this.serviceAdvancedToolStripMenuItem.Click += new System.EventHandler(this.ServiceAdvancedClick);
+			// 
 			// gridMenu
 			// 
 			this.gridMenu.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
@@ -260,6 +270,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.splitMain.Name = "splitMain";
 			this.splitMain.Panel1.Controls.Add(this.splitDiagram);
 			this.splitMain.Panel2.Controls.Add(this.propertyGrid);
+			this.splitMain.Panel2.Controls.Add(this.itemComboBox);
 			this.splitMain.Size = new System.Drawing.Size(984, 637);
 			this.splitMain.SplitterDistance = 680;
 			this.splitMain.TabIndex = 1;
@@ -324,6 +335,17 @@ namespace Neurotec.ClusterConfigurator.Forms
 			this.propertyGrid.TabIndex = 0;
 			this.propertyGrid.SelectedObjectsChanged += new System.EventHandler(this.PropertyGridSelectedObjectsChanged);
 			// 
+			// itemComboBox
+			// 
+			this.itemComboBox.Dock = System.Windows.Forms.DockStyle.Top;
+			this.itemComboBox.DropDownStyle = System.Windows.Forms.ComboBoxStyle.DropDownList;
+			this.itemComboBox.Location = new System.Drawing.Point(0, 0);
+			this.itemComboBox.Name = "itemComboBox";
+			this.itemComboBox.Size = new System.Drawing.Size(300, 21);
+			this.itemComboBox.TabIndex = 1;
+			this.itemComboBox.Visible = false;
+			this.itemComboBox.SelectedIndexChanged += new System.EventHandler(this.ItemComboBoxSelectedIndexChanged);
+			// 
 			// openFileDialog
 			// 
 			this.openFileDialog.Filter = "Cluster projects (*.xml)|*.xml|All files (*.*)|*.*";
@@ -384,6 +406,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 		private System.Windows.Forms.ToolStripMenuItem defaultDatabaseToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem sqliteToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem odbcToolStripMenuItem;
+		private System.Windows.Forms.ToolStripMenuItem serviceAdvancedToolStripMenuItem;
 		private System.Windows.Forms.ContextMenuStrip gridMenu;
 		private System.Windows.Forms.ToolStripMenuItem defaultValueToolStripMenuItem;
 		private System.Windows.Forms.SplitContainer splitMain;
@@ -393,6 +416,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 		private Neurotec.ClusterConfigurator.Controls.MachinesViewControl machinesView;
 		private Neurotec.ClusterConfigurator.Controls.MessageViewControl messageView;
 		private System.Windows.Forms.PropertyGrid propertyGrid;
+		private System.Windows.Forms.ComboBox itemComboBox;
 		private System.Windows.Forms.OpenFileDialog openFileDialog;
 		private System.Windows.Forms.SaveFileDialog saveFileDialog;
 	}

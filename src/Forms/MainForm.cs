@@ -18,6 +18,8 @@ namespace Neurotec.ClusterConfigurator.Forms
 		private SimpleModelView _simpleModelView = new SimpleModelView();
 		private IEnumerable<ModelItem> _gridItems = new ModelItem[0];
 		private bool _gridSimple;
+		private bool _gridService;
+		private ModelItem[] _serviceItems = new ModelItem[0];
 		private bool _wrapping;
 
 		public MainForm()
@@ -69,6 +71,8 @@ namespace Neurotec.ClusterConfigurator.Forms
 
 		private void ShowSelectedItem()
 		{
+			_gridService = false;
+			itemComboBox.Visible = false;
 			ShowInGrid(new ModelItem[] { _modelView.SelectedItem }, false);
 		}
 
@@ -256,9 +260,38 @@ namespace Neurotec.ClusterConfigurator.Forms
 			}
 		}
 
+		/// <summary>
+		/// More than one item is shown one at a time, as chosen above the grid.
+		/// </summary>
 		private void ShowServiceItems()
 		{
-			ShowInGrid(_simpleModelView.SelectedItems ?? new ModelItem[0], true);
+			ModelItem shown = itemComboBox.SelectedIndex >= 0 ? _serviceItems[itemComboBox.SelectedIndex] : null;
+			_gridService = true;
+			_serviceItems = (_simpleModelView.SelectedItems ?? new ModelItem[0]).ToArray();
+			itemComboBox.Items.Clear();
+			itemComboBox.Items.AddRange(_serviceItems.Select(x => x.GetType().Name).ToArray());
+			itemComboBox.Visible = _serviceItems.Length > 1;
+			if (_serviceItems.Length > 1)
+			{
+				itemComboBox.SelectedIndex = Math.Max(Array.IndexOf(_serviceItems, shown), 0);
+			}
+			else
+			{
+				ShowInGrid(_serviceItems, !serviceAdvancedToolStripMenuItem.Checked);
+			}
+		}
+
+		private void ItemComboBoxSelectedIndexChanged(object sender, EventArgs e)
+		{
+			if (itemComboBox.SelectedIndex >= 0)
+			{
+				ShowInGrid(new ModelItem[] { _serviceItems[itemComboBox.SelectedIndex] }, !serviceAdvancedToolStripMenuItem.Checked);
+			}
+		}
+
+		private void ServiceAdvancedClick(object sender, EventArgs e)
+		{
+			ShowServiceItems();
 		}
 
 		private void LoadClusterServerClick(object sender, EventArgs e)
@@ -306,11 +339,11 @@ namespace Neurotec.ClusterConfigurator.Forms
 		/// </summary>
 		private void GridMenuOpening(object sender, CancelEventArgs e)
 		{
-			e.Cancel = !_gridSimple || propertyGrid.SelectedGridItem == null || propertyGrid.SelectedGridItem.GridItemType != GridItemType.Property;
+			e.Cancel = !_gridService || propertyGrid.SelectedGridItem == null || propertyGrid.SelectedGridItem.GridItemType != GridItemType.Property;
 		}
 
 		/// <summary>
-		/// The row stands for the same property of every item the grid shows.
+		/// The row stands for the property of the item the grid shows.
 		/// </summary>
 		private void DefaultValueClick(object sender, EventArgs e)
 		{
