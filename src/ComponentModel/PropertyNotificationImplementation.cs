@@ -49,13 +49,14 @@ namespace Neurotec.ClusterConfigurator.ComponentModel
             if (!object.Equals(field, newValue))
             {
                 this.OnPropertyChanging(propertyName);
+                T oldValue = field;
                 field = newValue;
                 this.OnPropertyChanged(propertyName);
                 // This runs only after PropertyChanged, when the field already holds the new
                 // value.
                 if (onChanged != null)
                 {
-                    onChanged(field, newValue);
+                    onChanged(oldValue, newValue);
                 }
                 return true;
             }

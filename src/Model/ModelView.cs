@@ -1227,7 +1227,7 @@ namespace Neurotec.ClusterConfigurator.Model
 			foreach (Machine machine in machines)
 			{
 				machine.ServerCount = servers.Count(x => x.Machine == machine);
-				machine.SecondaryServerCount = servers.Count(x => x.Machine == machine);
+				machine.SecondaryServerCount = servers.Count(x => x.Machine == machine && x.IsSecondary);
 			}
 
 			// distribute nodes by machines

@@ -143,7 +143,7 @@ namespace Neurotec.ClusterConfigurator.Model
 
 		[Category("Server")]
 		[Description(ClientListenAddrDescription)]
-		[DefaultValue(ClientListenAddrDescription)]
+		[DefaultValue("0.0.0.0")]
 		public string ClientListenAddr
 		{
 			get { return _clientListenAddr; }

@@ -448,8 +448,10 @@ namespace Neurotec.ClusterConfigurator.Model
 		/// </summary>
 		public void ReadXml(XmlReader reader)
 		{
-			while (reader.Read())
+			bool moved = false;
+			while (moved || reader.Read())
 			{
+				moved = false;
 				if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "Node")
 				{
 					reader.Read();
@@ -462,7 +464,10 @@ namespace Neurotec.ClusterConfigurator.Model
 					// ReadElementContentAsString moves past the element, so the next Read call
 					// must not skip a sibling.
 					if (name != "NodeDatabase")
+					{
 						value = reader.ReadElementContentAsString();
+						moved = true;
+					}
 					else
 					{
 						// The NodeDatabase element is not read as text; the reader moves into its
@@ -526,6 +531,9 @@ namespace Neurotec.ClusterConfigurator.Model
 						case "EnableReconnectionLoop":
 							EnableReconnectionLoop = bool.Parse(value);
 							break;
+						case "EnableSessions":
+							EnableSessions = bool.Parse(value);
+							break;
 					}
 
 				}
@@ -551,8 +559,7 @@ namespace Neurotec.ClusterConfigurator.Model
 				writer.WriteAttributeString("Machines", Machines.Aggregate(String.Empty, func));
 
 			// Element names must match the cases in ReadXml or the values are lost on reload.
-			// EnableSessions is written here but never read back, and null string settings throw
-			// on ToString.
+			// Null string settings throw on ToString.
 			writer.WriteElementString("UID", UID.ToString());
 			writer.WriteElementString("BroadcastAddr", BroadcastAddr.ToString());
 			writer.WriteElementString("BroadcastConfig", BroadcastConfig.ToString());
@@ -570,6 +577,7 @@ namespace Neurotec.ClusterConfigurator.Model
 			writer.WriteElementString("ServerPort", ServerPort.ToString());
 			writer.WriteElementString("ServerAddress", ServerAddress.ToString());
 			writer.WriteElementString("EnableReconnectionLoop", EnableReconnectionLoop.ToString());
+			writer.WriteElementString("EnableSessions", EnableSessions.ToString());
 		}
 	}
 }

@@ -316,7 +316,7 @@ namespace Neurotec.ClusterConfigurator.Model
 			}
 			set
 			{
-				SetProperty<string>("BroadcastConfigPort", ref this._broadcastServerGroup, value);
+				SetProperty<string>("BroadcastServerGroup", ref this._broadcastServerGroup, value);
 			}
 		}
 
@@ -709,11 +709,11 @@ namespace Neurotec.ClusterConfigurator.Model
 		{
 			get
 			{
-				return this._deploymentAddress;
+				return this._parallelAddress;
 			}
 			set
 			{
-				SetProperty<string>("ParallelAddress", ref this._deploymentAddress, value);
+				SetProperty<string>("ParallelAddress", ref this._parallelAddress, value);
 			}
 		}
 
@@ -769,7 +769,7 @@ namespace Neurotec.ClusterConfigurator.Model
 			}
 			set
 			{
-				SetProperty<int>("ParallelConnectToport", ref this._parallelConnectToPort, value);
+				SetProperty<int>("ParallelConnectToPort", ref this._parallelConnectToPort, value);
 			}
 		}
 
@@ -1027,8 +1027,10 @@ namespace Neurotec.ClusterConfigurator.Model
 		/// </summary>
 		public void ReadXml(XmlReader reader)
 		{
-			while (reader.Read())
+			bool moved = false;
+			while (moved || reader.Read())
 			{
+				moved = false;
 				// The closing Server tag is consumed here, so the caller's reader is placed after
 				// this server and not on its end tag.
 				if (reader.NodeType == XmlNodeType.EndElement && reader.Name == "Server")
@@ -1043,6 +1045,7 @@ namespace Neurotec.ClusterConfigurator.Model
 					// This advances the reader past the whole element, so the switch acts only on
 					// the text already captured.
 					string value = reader.ReadElementContentAsString();
+					moved = true;
 
 					switch (element)
 					{

@@ -147,9 +147,6 @@ namespace Neurotec.ClusterConfigurator.Model
         /// </summary>
         public void Save()
         {
-            // Cleared before writing, so a failed write still leaves HasChanges false.
-            HasChanges = false;
-
             var items = _allItems;
             Server server = items.FirstOrDefault(x => x is Server) as Server;
             NServer nsrv = items.FirstOrDefault(x => x is NServer) as NServer;
@@ -187,7 +184,7 @@ namespace Neurotec.ClusterConfigurator.Model
                     {
                         // The node's own broadcast flag is left out so the merged file carries
                         // only the server's Server.BroadcastConfig line.
-                        if (!item.StartsWith("Node.BroadcastConfig"))
+                        if (!item.StartsWith("Node.BroadcastConfig ="))
                             sb.AppendLine(item);
                     }
                     serverConfig = sb.ToString();
@@ -206,6 +203,9 @@ namespace Neurotec.ClusterConfigurator.Model
                 string nrvConfig = nsrv.Save();
                 File.WriteAllText(exePath, nrvConfig);
             }
+
+            // Cleared only after the write, so a failed write leaves HasChanges true.
+            HasChanges = false;
         }
 
         /// <summary>
@@ -643,8 +643,9 @@ namespace Neurotec.ClusterConfigurator.Model
                 }
             }
 
-            // A null name matches nothing, so it is rejected here before prop is dereferenced.
-            if (propertyName == null)
+            // A name that matches nothing, null included, is rejected here before prop is
+            // dereferenced.
+            if (prop == null)
                 throw new ArgumentException();
 
             // Read-only or write-only properties are left untouched.

@@ -43,7 +43,7 @@ namespace Neurotec.ClusterConfigurator.Tests
 		[Fact]
 		public void AddFromApplianceReadsItsConfigurationAndEdition()
 		{
-			Appliance appliance = Start("Extended", server: "Server.ClientListenPort = 26001\n", node: "Engine.Configuration = AcceleratedModalities=5;Fingers.TurboSpeedLevel=4\n");
+			Appliance appliance = Start("Extended", server: "Server.ClientListenPort = 26001\nServer.ParallelAddress = 10.0.0.9\n", node: "Engine.Configuration = AcceleratedModalities=5;Fingers.TurboSpeedLevel=4\n");
 			try
 			{
 				ModelView model = new ModelView();
@@ -51,6 +51,8 @@ namespace Neurotec.ClusterConfigurator.Tests
 				AcceleratorMachine machine = (AcceleratorMachine)server.Machine;
 				Assert.True(server.IsPrimary && server.IsAccelerator);
 				Assert.Equal(26001, server.ClientListenPort);
+				Assert.Equal("10.0.0.9", server.ParallelAddress);
+				Assert.Equal(appliance.Address, server.DeploymentAddress);
 				Assert.Equal(AcceleratorType.Extended, machine.AcceleratorType);
 				Assert.Equal(AcceleratedMatchingMode.FingersAndIrises, machine.AcceleratedMatchingMode);
 				Assert.Equal(4, machine.FingersMatchingSpeedLevel);

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Neurotec.ClusterConfigurator.Model;
 using Xunit;
 
@@ -49,6 +50,7 @@ namespace Neurotec.ClusterConfigurator.Tests
 			primary.ClientListenPort = 26000;
 			primary.LogMethod = LogMethod.Stdout | LogMethod.file;
 			((AcceleratorMachine)primary.Machine).FingersMatchingSpeedLevel = 3;
+			primary.Node.EnableSessions = true;
 			model.AddAdditionalAccelerator();
 			model.SelectedItem = primary;
 			model.AddParallelAccelerator();
@@ -67,6 +69,15 @@ namespace Neurotec.ClusterConfigurator.Tests
 			Assert.False(loaded.HasChanges);
 			Assert.True(File.Exists(Path.Combine(directory, "project.configs", server.DeploymentAddress, "ServerConfig.txt")));
 			Assert.True(File.Exists(Path.Combine(directory, "project.configs", "readme.txt")));
+			Assert.True(server.Node.EnableSessions);
+
+			// Servers and nodes whose child elements stand without whitespace between them.
+			string compact = Regex.Replace(File.ReadAllText(model.FileName), @"<(Server|Node)\s[^>]*>.*?</\1>", m => Regex.Replace(m.Value, @">\s+<", "><"), RegexOptions.Singleline);
+			server = ModelView.Create(compact).Servers.Single(x => x.UID == primary.UID);
+			Assert.Equal(26000, server.ClientListenPort);
+			Assert.Equal(LogMethod.Stdout | LogMethod.file, server.LogMethod);
+			Assert.True(server.Node.EnableSessions);
+			Assert.Single(server.AdditionalServers);
 		}
 	}
 

@@ -127,6 +127,7 @@ namespace Neurotec.ClusterConfigurator.Tests
 			server.BroadcastConfig = true;
 			Node node = view.SelectedItems.OfType<Node>().Single();
 			node.BroadcastServerGroup = "east";
+			node.BroadcastConfigPort = 25100;
 			view.Save();
 			string saved = Configuration("NClusterServer");
 			Assert.Contains("Server.BroadcastConfig = 1", saved);
@@ -135,6 +136,7 @@ namespace Neurotec.ClusterConfigurator.Tests
 
 			view.Load(ModelItemType.ClusterServer);
 			Assert.Equal("east", view.SelectedItems.OfType<Node>().Single().BroadcastServerGroup);
+			Assert.Equal(25100, view.SelectedItems.OfType<Node>().Single().BroadcastConfigPort);
 			view.SelectedItems.OfType<Server>().Single().BroadcastConfig = false;
 			Assert.Empty(view.SelectedItems.OfType<Node>());
 		}
