@@ -65,7 +65,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			{
 				foreach (AcceleratorMachine accelerator in ModelAccelerators)
 				{
-					Config config = new Config(accelerator.DeploymentAddress, 80, true, accelerator.UserName, accelerator.Password) { Machine = accelerator };
+					Config config = new Config(accelerator.DeploymentAddress, new Uri("http://" + accelerator.DeploymentAddress).Port, true, accelerator.UserName, accelerator.Password) { Machine = accelerator };
 					ListViewItem item;
 					listView.Items.Add(item = new ListViewItem(new string[] { config.Address, config.Port.ToString(), config.IncludeDb.ToString() }) { Tag = config });
 					item.Checked = true;
@@ -250,7 +250,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 
 			string location = (string)arg[0];
 			object item = arg[1];
-			string backupDir = Path.Combine(location, DateTime.Now.ToString("yyyy.MM.dd.hh.mm.ss"));
+			string backupDir = Path.Combine(location, DateTime.Now.ToString("yyyy.MM.dd.HH.mm.ss"));
 
 			if (item.GetType() == typeof(Dictionary<Config, string[]>))
 			{
@@ -259,6 +259,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 				foreach (var pair in restoreFiles)
 				{
 					var accelerator = pair.Key;
+					string server = new UriBuilder("http://" + accelerator.Address) { Port = accelerator.Port }.Uri.Authority;
 					var config = pair.Value[0];
 					var db = pair.Value[1];
 					string resource = null;
@@ -271,7 +272,10 @@ namespace Neurotec.ClusterConfigurator.Forms
 							break;
 						}
 
-						Upload(accelerator.Address, accelerator.UserName, accelerator.Password, resource, config);
+						if (Upload(server, accelerator.UserName, accelerator.Password, resource, config) != 0)
+						{
+							throw new InvalidOperationException(string.Format("Restoring configuration for {0} failed.", accelerator.Address));
+						}
 						if (accelerator.Machine != null)
 						{
 							_editedAccelerators.Add(accelerator.Machine);
@@ -287,7 +291,10 @@ namespace Neurotec.ClusterConfigurator.Forms
 							break;
 						}
 
-						Upload(accelerator.Address, accelerator.UserName, accelerator.Password, resource, db);
+						if (Upload(server, accelerator.UserName, accelerator.Password, resource, db) != 0)
+						{
+							throw new InvalidOperationException(string.Format("Restoring database for {0} failed.", accelerator.Address));
+						}
 					}
 
 					if (backgroundWorker.CancellationPending)
@@ -303,6 +310,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 				Config[] accelerators = item as Config[];
 				foreach (Config accelerator in accelerators)
 				{
+					string server = new UriBuilder("http://" + accelerator.Address) { Port = accelerator.Port }.Uri.Authority;
 					backgroundWorker.ReportProgress(0, string.Format("Backing up configuration for {0} ...", accelerator.Address));
 					string filename = string.Format("{0}.config.tar.gz", accelerator.Address);
 					if (backgroundWorker.CancellationPending)
@@ -310,7 +318,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 						break;
 					}
 
-					Download(accelerator.Address, accelerator.UserName, accelerator.Password, "download_log.php?a=3", Path.Combine(backupDir, filename));
+					Download(server, accelerator.UserName, accelerator.Password, "download_log.php?a=3", Path.Combine(backupDir, filename));
 					if (accelerator.IncludeDb)
 					{
 						backgroundWorker.ReportProgress(0, string.Format("Backing up database for {0} ...", accelerator.Address));
@@ -320,7 +328,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 							break;
 						}
 
-						Download(accelerator.Address, accelerator.UserName, accelerator.Password, "download_log.php?a=5", Path.Combine(backupDir, filename));
+						Download(server, accelerator.UserName, accelerator.Password, "download_log.php?a=5", Path.Combine(backupDir, filename));
 					}
 
 					if (backgroundWorker.CancellationPending)
@@ -370,7 +378,6 @@ namespace Neurotec.ClusterConfigurator.Forms
 			byte[] initbuffer = (byte[])asyncResult.AsyncState;
 			int bytesProcessed = _fileStream.EndRead(asyncResult);
 			_waitWriteEnd.WaitOne();
-			_waitReadEnd.Set();
 			if (bytesProcessed == 0)
 			{
 				_eof = true;
@@ -380,6 +387,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 				_httpWebRequestStream.Write(initbuffer, 0, bytesProcessed);
 			}
 			_waitWriteEnd.ReleaseMutex();
+			_waitReadEnd.Set();
 		}
 
 		private static int Upload(string server, string user, string password, string resource, string filename)
@@ -449,6 +457,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 					char[] ch = System.Text.Encoding.ASCII.GetChars(buffer, 0, read);
 					txt += new string(ch);
 				}
+				webResponse.Close();
 				if (txt.Contains("successful completed."))
 				{
 					return 0;
@@ -460,6 +469,10 @@ namespace Neurotec.ClusterConfigurator.Forms
 			{
 				_eof = false;
 				_httpWebRequestStream = null;
+				if (_fileStream != null)
+				{
+					_fileStream.Close();
+				}
 				_fileStream = null;
 				_waitReadEnd = null;
 				_waitWriteEnd = null;

@@ -224,7 +224,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 				if (dialog.ShowDialog(this) == DialogResult.OK)
 				{
 					Execute(() => LongActionDialog.ShowDialog(this, "Downloading configuration ...",
-						new Func<string, string, string, Server>(_modelView.DownloadAcceleratorConfiguration), dialog.Address, dialog.UserName, dialog.Password));
+						new Func<string, string, string, Server>(_modelView.DownloadAcceleratorConfiguration), new UriBuilder("http://" + dialog.Address) { Port = dialog.Port }.Uri.Authority, dialog.UserName, dialog.Password));
 				}
 			}
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -214,6 +215,17 @@ namespace Neurotec.ClusterConfigurator.Tests
 				Assert.Equal("templates", State(appliance, Appliance.DatabaseFile));
 				model.DownloadAcceleratorConfiguration((AcceleratorMachine)server.Machine);
 				Assert.Equal(26001, server.ClientListenPort);
+
+				// An appliance added in the form by its address and port, as AcceleratorInfoDialog gives them.
+				Type configType = typeof(AcceleratorBackupForm).GetNestedType("Config", BindingFlags.NonPublic);
+				Array added = Array.CreateInstance(configType, 1);
+				added.SetValue(Activator.CreateInstance(configType, "127.0.0.1", new Uri("http://" + appliance.Address).Port, true, "Admin", Password), 0);
+				using (AcceleratorBackupForm form = new AcceleratorBackupForm())
+				{
+					MethodInfo doWork = typeof(AcceleratorBackupForm).GetMethod("DoWork", BindingFlags.NonPublic | BindingFlags.Instance);
+					doWork.Invoke(form, new object[] { form, new DoWorkEventArgs(new object[] { folder, added }) });
+				}
+				Assert.Equal(2, Directory.GetFiles(Directory.GetDirectories(folder).Single()).Length);
 			}
 			finally
 			{
