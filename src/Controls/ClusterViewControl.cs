@@ -68,8 +68,8 @@ namespace Neurotec.ClusterConfigurator.Controls
             graphics.FillPath(Brushes.SteelBlue, _clientRectangle);
             graphics.DrawPath(Pens.Black, _clientRectangle);
             using (var f = new Font(FontFamily.GenericSansSerif, 16))
+            using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             {
-                var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
                 graphics.DrawString("Client", f, Brushes.Black, _clientRectangle.GetBounds(), format);
             }
             if (_clientLinesPath != null)
@@ -103,7 +103,7 @@ namespace Neurotec.ClusterConfigurator.Controls
             // child resets the scroll area.
             _autoscroll = AutoScrollPosition;
             var controlList = _controls.OfType<ControlBase>().ToArray();
-            var buttonList = _controls.OfType<Button>().ToArray();
+            var buttonList = Controls.OfType<Button>().ToArray();
             _controls.Clear();
             Controls.Clear();
             foreach (var button in buttonList)
@@ -160,6 +160,11 @@ namespace Neurotec.ClusterConfigurator.Controls
             {
                 Controls.Add(control);
             }
+            foreach (var control in controlList)
+            {
+                control.Dispose();
+            }
+            AutoScrollPosition = new Point(-_autoscroll.X, -_autoscroll.Y);
             Invalidate();
         }
         
@@ -192,6 +197,11 @@ namespace Neurotec.ClusterConfigurator.Controls
 
         private void UpdateControlLocations()
         {
+            if (_clientLinesPath != null)
+            {
+                _clientLinesPath.Dispose();
+                _clusterConnectionsPath.Dispose();
+            }
             _clientLinesPath = new GraphicsPath();
             _clusterConnectionsPath = new GraphicsPath();
             var clientBounds = _clientRectangle.GetBounds();

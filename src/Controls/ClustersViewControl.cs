@@ -392,6 +392,7 @@ namespace Neurotec.ClusterConfigurator.Controls
 				{
 					MultipleNodeControl node = control.Tag as MultipleNodeControl;
 					Tactic.DisconectAcceleratorAdditionalNode(ConfigurationInfo.Instance, node.Info);
+					RefreshInfo();
 				}
 			}
 		}

@@ -75,10 +75,9 @@ namespace Neurotec.ClusterConfigurator.Controls
 			set
 			{
 				_expandedSize = value;
-				// Reassigning Size sends it back through SetBoundsCore, so the new expanded size
-				// is applied at once if the tile is expanded. A collapsed tile stays at
-				// CollapsedSize.
-				Size = Size;
+				// The new expanded size is applied at once if the tile is expanded. A collapsed
+				// tile stays at CollapsedSize.
+				SetSize();
 			}
 		}
 
@@ -432,6 +431,8 @@ namespace Neurotec.ClusterConfigurator.Controls
 					e.Graphics.DrawString( _infoText, _infoTextFont, brush, InfoTextOffsetX, InfoTextOffsetY );
 				}
 			}
+			innerRectPath.Dispose();
+			outerRectPath.Dispose();
 		}
 
 		protected override void OnPaintBackground( PaintEventArgs e )

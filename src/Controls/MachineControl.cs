@@ -162,9 +162,7 @@ namespace Neurotec.ClusterConfigurator.Controls
                 if (!isAccelerator) 
                 {
                     lblNodes.Text = String.Format("Node count: {0}", machine.NodeCount);
-                // The secondary-server label is filled from SpareNodeCount, the same value as the
-                // spare-node label.
-                lblSecondaryServers.Text = String.Format("Secondary server count: {0}", machine.SpareNodeCount);
+                lblSecondaryServers.Text = String.Format("Secondary server count: {0}", machine.SecondaryServerCount);
                 lblServers.Text = String.Format("Server count: {0}", machine.ServerCount);
                 lblSpareNodes.Text = String.Format("Spare node count: {0}", machine.SpareNodeCount);
                 }

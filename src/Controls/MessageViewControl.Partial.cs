@@ -55,6 +55,7 @@ namespace Neurotec.ClusterConfigurator.Controls
             {
                 current.Messages.CollectionChanged -= MessagesCollectionChanged;
                 Clear();
+                UpdateTitle();
             }
 
             _modelView = newModelView;

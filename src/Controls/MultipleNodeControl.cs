@@ -239,6 +239,7 @@ namespace Neurotec.ClusterConfigurator.Controls
                 this.Info.NodeCount = form.NodeCount;
                 ConfigurationInfo.Instance.NotifyModelChanged();
             }
+            form.Dispose();
         }
 
         private void UseDefaultDb()
@@ -258,6 +259,7 @@ namespace Neurotec.ClusterConfigurator.Controls
                 this.Info.DeploymentMachines.AddRange(form.GetSelectedMachines());
                 ConfigurationInfo.Instance.NotifyModelChanged();
             }
+            form.Dispose();
         }
 
         /// <summary>

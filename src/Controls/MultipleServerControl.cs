@@ -104,6 +104,10 @@ namespace Neurotec.ClusterConfigurator.Controls
             base.RefreshInfo();
             this.ShowInfoText = true;
             this.InfoText = string.Format("{0}", this._infoList.Count);
+            while (this.flpServers.Controls.Count > 0)
+            {
+                this.flpServers.Controls[0].Dispose();
+            }
             this.flpServers.Controls.Clear();
             foreach (SecondaryServerInfo info in this._infoList)
             {
@@ -149,7 +153,7 @@ namespace Neurotec.ClusterConfigurator.Controls
         private void MultipleServerControl_DragEnter(object sender, DragEventArgs e)
         {
             e.Effect = DragDropEffects.None;
-            if (e.Data.GetDataPresent(typeof(ServerInfo)))
+            if (e.Data.GetDataPresent(typeof(SecondaryServerInfo)))
             {
                 SecondaryServerInfo info = (SecondaryServerInfo)e.Data.GetData(typeof(SecondaryServerInfo));
                 // The XOR rejects mixing accelerator and non-accelerator servers. A drop is

@@ -49,11 +49,12 @@ namespace Neurotec.ClusterConfigurator.Controls.DiagramView
 			gr.DrawPath(Pens.Black, path);
 			gr.FillPath(Brushes.SteelBlue, path);
 			using (Font font16 = new Font(FontFamily.GenericSansSerif, 16))
+			using (StringFormat format = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
 			{
-				StringFormat format = new StringFormat() { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center };
 				// The text is centred in the full client area, not in the inset rectangle.
 				gr.DrawString("Client", font16, Brushes.Black, ClientRectangle, format);
 			}
+			path.Dispose();
 		}
 
 		protected override void Dispose(bool disposing)
