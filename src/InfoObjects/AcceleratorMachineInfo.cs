@@ -291,9 +291,9 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
 		{
 			get
 			{
-				// This reads the local field, not the property, so on a linked secondary it can
-				// disagree with NodeCount, which follows the primary's mode.
-				switch (_nodePerformance)
+				// This reads the property, so on a linked secondary it follows the primary's mode,
+				// as NodeCount does.
+				switch (NodePerformanceOptimization)
 				{
 					case NodePerformanceOptimizationEnum.NoNodes:
 						return CPUThreadCount;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Neurotec.ClusterConfigurator.Manipulation;
 using System.Windows.Forms;
 using System.ComponentModel;
@@ -467,9 +468,8 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
 		{
 			ServerInfo prim = GetAcceleratorPrimaryServer(accelerator);
 
-			// Every machine is cast to AcceleratorMachineInfo while iterating, so the machine list
-			// must hold only appliance machines here.
-			foreach (AcceleratorMachineInfo machine in _machines)
+			// Only appliance machines are looked at; ordinary machines are passed over.
+			foreach (AcceleratorMachineInfo machine in _machines.OfType<AcceleratorMachineInfo>())
 			{
 				if (Tactic.IsServerConnected(prim, machine))
 				{
@@ -487,9 +487,10 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
 			NodeGroupInfo[] nodes = GetNodes(accel, true);
 			NodeGroupInfo[] spares = GetNodes(accel, false);
 
-			// Uses the first working group and falls back to the first spare group. The appliance
-			// must have at least one of the two.
-			NodeGroupInfo nodeGroup = nodes.Length > 0 ? nodes[0] : spares[0];
+			// Uses the first working group and falls back to the first spare group. A clustered or
+			// parallel appliance must have at least one of the two; an additional one without
+			// either yields null and is skipped.
+			NodeGroupInfo nodeGroup = nodes.Length > 0 ? nodes[0] : spares.FirstOrDefault();
 			
 			AcceleratorMachineConfiguration config = null;
 
@@ -501,7 +502,7 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
 				config = new AcceleratorMachineConfiguration(
 					accel.DeploymentAddress, accel.UserName, accel.Password, prims[0].SaveForAccelerator(), nodeGroup.SaveForAccelerator(), accel);
 			}
-			else if (accel.ServerMode == AcceleratorMachineInfo.AcceleratorServerMode.Additional)
+			else if (accel.ServerMode == AcceleratorMachineInfo.AcceleratorServerMode.Additional && nodeGroup != null)
 			{
 				config = new AcceleratorMachineConfiguration(
 					accel.DeploymentAddress, accel.UserName, accel.Password, null, nodeGroup.SaveForAccelerator(), accel);

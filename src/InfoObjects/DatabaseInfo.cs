@@ -120,6 +120,7 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
 		{
 			base.InitializeFrom(info);
 			_database = info._database;
+			_description = info._description;
 			_module = info._module;
 			_password = info._password;
 			_serverPort = info._serverPort;

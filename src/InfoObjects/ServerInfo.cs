@@ -192,7 +192,7 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
             }
             set
             {
-                SetPropertyField(this, "MonitiorListenPort", ref _monitorListenPort, value);
+                SetPropertyField(this, "MonitorListenPort", ref _monitorListenPort, value);
             }
         }
 
@@ -1074,6 +1074,8 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
             _remoteLoggerPort = info._remoteLoggerPort;
 
             _secondaryAddress = info._secondaryAddress;
+            _secondaryConnectToAddress = info._secondaryConnectToAddress;
+            _secondaryConnectToPort = info._secondaryConnectToPort;
             _secondaryMode = info._secondaryMode;
 
             _spareCount = info._spareCount;
@@ -1197,10 +1199,11 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
         /// <param name="fileName">Name of file to create.</param>
         public void Save(string fileName)
         {
-            // The file is overwritten. If Save() throws, the writer is never closed and the file
-            // may be left empty.
+            // The file is overwritten. Save() runs before the file is opened, so if it throws the
+            // file is left as it was.
+            string content = Save();
             StreamWriter file = new StreamWriter(fileName);
-            file.Write(Save());
+            file.Write(content);
             file.Flush();
             file.Close();
         }

@@ -126,14 +126,19 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 				if (cluster.PrimaryServer.IsFromAccelerator)
 				{
 					AcceleratorMachineInfo.AcceleratorType primaryType;
-					// Assumes at least one node group with at least one machine, and that the
-					// machine is an AcceleratorMachineInfo; otherwise this line throws.
-					primaryType = (cluster.NodeGroups[0].DeploymentMachines[0] as AcceleratorMachineInfo).Type;
+					// A cluster whose first node group has no accelerator machine gives no
+					// reference type and is skipped.
+					AcceleratorMachineInfo primaryMachine = cluster.NodeGroups.Count > 0 && cluster.NodeGroups[0].DeploymentMachines.Count > 0 ? cluster.NodeGroups[0].DeploymentMachines[0] as AcceleratorMachineInfo : null;
+					if (primaryMachine == null)
+					{
+						continue;
+					}
+					primaryType = primaryMachine.Type;
 					// Starts at 1 because group 0 supplies the reference type.
 					for (int i = 1; i < cluster.NodeGroups.Count; ++i)
 					{
-						AcceleratorMachineInfo mi = cluster.NodeGroups[i].DeploymentMachines[0] as AcceleratorMachineInfo;
-						if (primaryType != mi.Type)
+						AcceleratorMachineInfo mi = cluster.NodeGroups[i].DeploymentMachines.Count > 0 ? cluster.NodeGroups[i].DeploymentMachines[0] as AcceleratorMachineInfo : null;
+						if (mi != null && primaryType != mi.Type)
 						{
 							messages.Add(new AdvisorMessage(MessageType.Error, "Additional accelerator type is not the same as primary accelerator's", mi, "Accelerator type"));
 						}
@@ -142,7 +147,7 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 					foreach (ServerInfo server in servers)
 					{
 						// Parallel servers without an accelerator machine are skipped by the null
-						// check, unlike the node groups above.
+						// check, as the node groups above are.
 						AcceleratorMachineInfo mi = config.Machines.GetMachine(server) as AcceleratorMachineInfo;
 						if (mi != null && primaryType != mi.Type)
 						{

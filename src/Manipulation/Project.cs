@@ -348,13 +348,13 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 						libPath = Mac32LibPath;
 						if (isNode)
 						{
-							bin = LinuxReqNodeBin.GetRequired();
-							lib = LinuxReqNodeLib.GetRequired();
+							bin = MacReqNodeBin.GetRequired();
+							lib = MacReqNodeLib.GetRequired();
 						}
 						else
 						{
-							bin = LinuxReqServerBin.GetRequired();
-							lib = LinuxReqServerLib.GetRequired();
+							bin = MacReqServerBin.GetRequired();
+							lib = MacReqServerLib.GetRequired();
 						}
 					}
 					break;
@@ -1481,13 +1481,15 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 				postStream.Close();
 			}
 
-			var response = request.GetResponse();
+			using (var response = request.GetResponse())
 			{
 				var responseStream = response.GetResponseStream();
 				if (responseStream != null)
 				{
-					var sr = new StreamReader(responseStream);
-					return sr.ReadToEnd();
+					using (var sr = new StreamReader(responseStream))
+					{
+						return sr.ReadToEnd();
+					}
 				}
 				else
 				{

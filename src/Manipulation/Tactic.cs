@@ -297,8 +297,8 @@ namespace Neurotec.ClusterConfigurator.Manipulation {
 
             if (parallelServer.IsFromAccelerator) {
                 AcceleratorMachineInfo additional = config.Machines.GetMachine(parallelServer.DeploymentAddress) as AcceleratorMachineInfo;
-                additional.PrimaryAccelerator = config.Machines.GetMachine(primary.DeploymentAddress) as AcceleratorMachineInfo;
                 if (additional != null) {
+                    additional.PrimaryAccelerator = config.Machines.GetMachine(primary.DeploymentAddress) as AcceleratorMachineInfo;
                     additional.SetServerMode(AcceleratorMachineInfo.AcceleratorServerMode.Parallel);
                 }
             }
@@ -593,7 +593,9 @@ namespace Neurotec.ClusterConfigurator.Manipulation {
         }
 
         public static NodeInfo LoadNode(string fileName, out string warnings) {
-            return Tactic.LoadNode(new StreamReader(fileName), out warnings);
+            using (StreamReader reader = new StreamReader(fileName)) {
+                return Tactic.LoadNode(reader, out warnings);
+            }
         }
 
         public static NodeInfo LoadNode(string fileName) {
@@ -812,7 +814,7 @@ namespace Neurotec.ClusterConfigurator.Manipulation {
                                 }
                                 break;
                             case ("server.statelogeventfilescount"): {
-                                    loadedInfo.StateLogEventFileName = value;
+                                    loadedInfo.StateLogEventFilesCount = ParseInt(value);
                                 }
                                 break;
                             case ("server.statelogeventfilename"): {
@@ -982,7 +984,9 @@ namespace Neurotec.ClusterConfigurator.Manipulation {
 
         /// <summary>Loads the server config from the specified file and returns the server info.</summary>
         public static ServerInfo LoadServer(string fileName, out string warnings) {
-            return Tactic.LoadServer(new StreamReader(fileName), out warnings);
+            using (StreamReader reader = new StreamReader(fileName)) {
+                return Tactic.LoadServer(reader, out warnings);
+            }
         }
 
         public static bool IsServerConnected(SecondaryServerInfo server, Info objectToMark) {
