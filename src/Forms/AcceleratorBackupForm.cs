@@ -259,7 +259,6 @@ namespace Neurotec.ClusterConfigurator.Forms
 				foreach (var pair in restoreFiles)
 				{
 					var accelerator = pair.Key;
-					string server = new UriBuilder("http://" + accelerator.Address) { Port = accelerator.Port }.Uri.Authority;
 					var config = pair.Value[0];
 					var db = pair.Value[1];
 					string resource = null;
@@ -272,7 +271,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 							break;
 						}
 
-						if (Upload(server, accelerator.UserName, accelerator.Password, resource, config) != 0)
+						if (Upload(accelerator.Server, accelerator.UserName, accelerator.Password, resource, config) != 0)
 						{
 							throw new InvalidOperationException(string.Format("Restoring configuration for {0} failed.", accelerator.Address));
 						}
@@ -291,7 +290,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 							break;
 						}
 
-						if (Upload(server, accelerator.UserName, accelerator.Password, resource, db) != 0)
+						if (Upload(accelerator.Server, accelerator.UserName, accelerator.Password, resource, db) != 0)
 						{
 							throw new InvalidOperationException(string.Format("Restoring database for {0} failed.", accelerator.Address));
 						}
@@ -310,7 +309,6 @@ namespace Neurotec.ClusterConfigurator.Forms
 				Config[] accelerators = item as Config[];
 				foreach (Config accelerator in accelerators)
 				{
-					string server = new UriBuilder("http://" + accelerator.Address) { Port = accelerator.Port }.Uri.Authority;
 					backgroundWorker.ReportProgress(0, string.Format("Backing up configuration for {0} ...", accelerator.Address));
 					string filename = string.Format("{0}.config.tar.gz", accelerator.Address);
 					if (backgroundWorker.CancellationPending)
@@ -318,7 +316,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 						break;
 					}
 
-					Download(server, accelerator.UserName, accelerator.Password, "download_log.php?a=3", Path.Combine(backupDir, filename));
+					Download(accelerator.Server, accelerator.UserName, accelerator.Password, "download_log.php?a=3", Path.Combine(backupDir, filename));
 					if (accelerator.IncludeDb)
 					{
 						backgroundWorker.ReportProgress(0, string.Format("Backing up database for {0} ...", accelerator.Address));
@@ -328,7 +326,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 							break;
 						}
 
-						Download(server, accelerator.UserName, accelerator.Password, "download_log.php?a=5", Path.Combine(backupDir, filename));
+						Download(accelerator.Server, accelerator.UserName, accelerator.Password, "download_log.php?a=5", Path.Combine(backupDir, filename));
 					}
 
 					if (backgroundWorker.CancellationPending)
@@ -758,6 +756,14 @@ namespace Neurotec.ClusterConfigurator.Forms
 			public string Address { get; set; }
 
 			public int Port { get; set; }
+
+			/// <summary>
+			/// The address with the port, as the requests use it: "host" on port 80, else "host:port".
+			/// </summary>
+			public string Server
+			{
+				get { return new UriBuilder("http://" + Address) { Port = Port }.Uri.Authority; }
+			}
 
 			public bool IncludeDb { get; set; }
 
