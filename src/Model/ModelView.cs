@@ -1770,25 +1770,25 @@ namespace Neurotec.ClusterConfigurator.Model
 				{
 					Server server = Servers.FirstOrDefault(x => x.Machine == item) ?? AdditionalServers.First(x => x.Machine == item);
 					string url = string.Format("http://{0}/accelerator.php?p=4", item.DeploymentAddress);
-					string serverConfigContentType = null;
+					string serverConfigPart = null;
 					// Additional accelerators send an empty server file part. Only their node
 					// config changes.
 					if (!server.IsAdditional)
 					{
-						serverConfigContentType =
+						serverConfigPart =
 							string.Format("Content-Disposition: form-data; name=\"server_file\"; filename=\"ServerConfig\"\r\n" +
 								"Content-Type: text/plain\r\n\r\n{0}", GenerateAcceleratorServerConfig(item));
 					}
 					else
 					{
-						serverConfigContentType =
+						serverConfigPart =
 						   string.Format("Content-Disposition: form-data; name=\"server_file\"; filename=\"\"\r\n" +
 							   "Content-Type: application/octet-stream\r\n\r\n");
 					}
 
 
 
-					string nodeConfigContentType =
+					string nodeConfigPart =
 						string.Format("Content-Disposition: form-data; name=\"node_file\"; filename=\"NodeConfig\"\r\n" +
 							"Content-Type: text/plain\r\n\r\n{0}", GenerateAcceleratorNodeConfig(item));
 
@@ -1797,8 +1797,8 @@ namespace Neurotec.ClusterConfigurator.Model
 					UploadFilesToRemoteUrl(url, item.UserName, item.Password, new byte[][] 
 					{
 						Encoding.ASCII.GetBytes("Content-Disposition: form-data; name=\"cluscfg\"\r\n\r\n"),
-						Encoding.ASCII.GetBytes(serverConfigContentType),
-						Encoding.ASCII.GetBytes(nodeConfigContentType),
+						Encoding.ASCII.GetBytes(serverConfigPart),
+						Encoding.ASCII.GetBytes(nodeConfigPart),
 					});
 				}
 			}
@@ -1930,8 +1930,8 @@ namespace Neurotec.ClusterConfigurator.Model
 
 			string name = Path.GetFileNameWithoutExtension(FileName);
 			string directory = Path.GetDirectoryName(FileName);
-			string extenstionName = name + ".configs";
-			string configDirPath = Path.Combine(directory, extenstionName) + Path.DirectorySeparatorChar;
+			string configDirName = name + ".configs";
+			string configDirPath = Path.Combine(directory, configDirName) + Path.DirectorySeparatorChar;
 			if (Directory.Exists(configDirPath))
 			{
 				Directory.Delete(configDirPath, true);
@@ -2007,8 +2007,8 @@ namespace Neurotec.ClusterConfigurator.Model
 
 			string directory = Path.GetDirectoryName(FileName);
 			string name = Path.GetFileNameWithoutExtension(FileName);
-			string extenstionName = name + ".deploy";
-			string deployDirPath = Path.Combine(directory, extenstionName);
+			string deployDirName = name + ".deploy";
+			string deployDirPath = Path.Combine(directory, deployDirName);
 			SaveFiles(deployDirPath, true);
 		}
 
@@ -2146,12 +2146,12 @@ namespace Neurotec.ClusterConfigurator.Model
 
 			foreach (var item in parallelMap)
 			{
-				Server item1 = item.Key;
+				Server server = item.Key;
 				Guid[] ids = item.Value;
 				foreach (var parallel in ids.Select(x => result.First(r => r.UID == x)).ToArray())
 				{
-					item1.ParallelServers.Add(parallel);
-					parallel.Owner = item1;
+					server.ParallelServers.Add(parallel);
+					parallel.Owner = server;
 				}
 			}
 
@@ -2609,23 +2609,23 @@ namespace Neurotec.ClusterConfigurator.Model
 					|| secondServer.ParallelServers.Contains(firstServer);
 			}
 
-			Machine firstMachine = first as Machine ?? second as Machine;
-			Node firstNode = first as Node ?? second as Node;
-			Server firstServer2 = first as Server ?? second as Server;
+			Machine machine = first as Machine ?? second as Machine;
+			Node node = first as Node ?? second as Node;
+			Server server = first as Server ?? second as Server;
 
-			if (firstServer2 != null && firstNode != null)
+			if (server != null && node != null)
 			{
-				return firstServer2.Node == firstNode || firstServer2.SpareNode == firstNode;
+				return server.Node == node || server.SpareNode == node;
 			}
 
-			if (firstServer2 != null && firstMachine != null)
+			if (server != null && machine != null)
 			{
-				return firstServer2.Machine == firstMachine;
+				return server.Machine == machine;
 			}
 
-			if (firstNode != null && firstMachine != null)
+			if (node != null && machine != null)
 			{
-				return firstNode.Machines.Contains(firstMachine);
+				return node.Machines.Contains(machine);
 			}
 
 			return false;
