@@ -546,7 +546,7 @@ namespace Neurotec.ClusterConfigurator.Model
 		/// </summary>
 		public void WriteXml(XmlWriter writer)
 		{
-			Func<string, Machine, string> func = (current, item) =>
+			Func<string, Machine, string> machineAggregation = (current, item) =>
 				{
 					// Machine UIDs are joined with a trailing semicolon after each, e.g. "a;b;".
 					return String.Format("{0}{1};", current, item.UID);
@@ -556,7 +556,7 @@ namespace Neurotec.ClusterConfigurator.Model
 
 			// The Machines attribute is omitted when empty, so readers must treat it as optional.
 			if (Machines.Count > 0)
-				writer.WriteAttributeString("Machines", Machines.Aggregate(String.Empty, func));
+				writer.WriteAttributeString("Machines", Machines.Aggregate(String.Empty, machineAggregation));
 
 			// Element names must match the cases in ReadXml or the values are lost on reload.
 			// Null string settings throw on ToString.

@@ -107,8 +107,8 @@ namespace Neurotec.ClusterConfigurator.Model
 			if (acceleratorMachine != null)
 			{
 				// Reads the runtime type's properties, so subclass properties are offered too.
-				var ac = acceleratorMachine.GetType().GetProperties().Select(x => x.Name).ToArray();
-				wrapper.VisibleProperties = ac.Where(x => x != "CPUThreadCount" && x != "OsVersion").ToArray();
+				var acceleratorProperties = acceleratorMachine.GetType().GetProperties().Select(x => x.Name).ToArray();
+				wrapper.VisibleProperties = acceleratorProperties.Where(x => x != "CPUThreadCount" && x != "OsVersion").ToArray();
 			}
 
 			return wrapper;
@@ -120,8 +120,7 @@ namespace Neurotec.ClusterConfigurator.Model
 				return null;
 
 			// Throws InvalidCastException for any object not made by WrapModelItem.
-			var wrapper = (ModelItemWrapper)(target);
-			return wrapper.Target;
+			return ((ModelItemWrapper)target).Target;
 		}
 
 		class ModelItemWrapper : Neurotec.ClusterConfigurator.ComponentModel.CustomTypeDescriptor

@@ -65,7 +65,7 @@ namespace Neurotec.ClusterConfigurator.Model
 
         #endregion
 
-        #region Eventt handling
+        #region Event handling
 
         /// <summary>
         /// Only Add and Remove are handled; Clear raises Reset with no OldItems, so items cleared
@@ -147,10 +147,9 @@ namespace Neurotec.ClusterConfigurator.Model
         /// </summary>
         public void Save()
         {
-            var items = _allItems;
-            Server server = items.FirstOrDefault(x => x is Server) as Server;
-            NServer nsrv = items.FirstOrDefault(x => x is NServer) as NServer;
-            Node node = items.FirstOrDefault(x => x is Node) as Node;
+            Server server = _allItems.FirstOrDefault(x => x is Server) as Server;
+            NServer nsrv = _allItems.FirstOrDefault(x => x is NServer) as NServer;
+            Node node = _allItems.FirstOrDefault(x => x is Node) as Node;
 
             string curApp = Utilities.GetCurrentApplicationLocation();
             string exe = null;
@@ -200,8 +199,8 @@ namespace Neurotec.ClusterConfigurator.Model
             }
             else if (nsrv != null)
             {
-                string nrvConfig = nsrv.Save();
-                File.WriteAllText(exePath, nrvConfig);
+                string nServerConfig = nsrv.Save();
+                File.WriteAllText(exePath, nServerConfig);
             }
 
             // Cleared only after the write, so a failed write leaves HasChanges true.
@@ -239,8 +238,8 @@ namespace Neurotec.ClusterConfigurator.Model
             exePath = Path.Combine(exePath, exe);
             exePath = Path.ChangeExtension(exePath, ".conf");
 
-            var contet = File.ReadAllLines(exePath);
-            var items = ReadConfig(type, contet).ToArray();
+            var lines = File.ReadAllLines(exePath);
+            var items = ReadConfig(type, lines).ToArray();
             foreach (var item in items)
             {
                 _allItems.Add(item);
@@ -560,10 +559,9 @@ namespace Neurotec.ClusterConfigurator.Model
         {
             if (HasChanges)
                 throw new InvalidOperationException();
-            var items = _allItems;
-            Server server = items.FirstOrDefault(x => x is Server) as Server;
-            Node node = items.FirstOrDefault(x => x is Node) as Node;
-            NServer nsrv = items.FirstOrDefault(x => x is NServer) as NServer;
+            Server server = _allItems.FirstOrDefault(x => x is Server) as Server;
+            Node node = _allItems.FirstOrDefault(x => x is Node) as Node;
+            NServer nsrv = _allItems.FirstOrDefault(x => x is NServer) as NServer;
             string curApp = Utilities.GetCurrentApplicationLocation();
 
             try
@@ -628,15 +626,15 @@ namespace Neurotec.ClusterConfigurator.Model
             var prop = props.FirstOrDefault(x => x.Name == propertyName);
             if (prop == null)
             {
-                foreach (var item1 in props)
+                foreach (var property in props)
                 {
-                    var atrr = (System.ComponentModel.DisplayNameAttribute[])item1.GetCustomAttributes(typeof(System.ComponentModel.DisplayNameAttribute), true);
-                    if (atrr != null && atrr.Length == 1)
+                    var attributes = (DisplayNameAttribute[])property.GetCustomAttributes(typeof(DisplayNameAttribute), true);
+                    if (attributes != null && attributes.Length == 1)
                     {
-                        var disp = atrr.First();
-                        if (disp.DisplayName == propertyName)
+                        var displayName = attributes.First();
+                        if (displayName.DisplayName == propertyName)
                         {
-                            prop = item1;
+                            prop = property;
                             break;
                         }
                     }

@@ -19,15 +19,15 @@ namespace Neurotec.ClusterConfigurator.Model
         /// </summary>
         public static bool IsValid(this ServerType target)
         {
-            bool pri, sec, par, acc, hlp;
+            bool pri, sec, par, acc, add;
 
             pri = (target & ServerType.Primary) == ServerType.Primary;
             sec = (target & ServerType.Secondary) == ServerType.Secondary;
             par = (target & ServerType.Parallel) == ServerType.Parallel;
             acc = (target & ServerType.Accelerator) == ServerType.Accelerator;
-            hlp = (target & ServerType.Additional) == ServerType.Additional;
+            add = (target & ServerType.Additional) == ServerType.Additional;
 
-            if ((sec && acc) || (par && hlp && acc) || (hlp && !acc))
+            if ((sec && acc) || (par && add && acc) || (add && !acc))
                 return false;
 
             if (pri && sec)
