@@ -67,10 +67,10 @@ namespace Neurotec.ClusterConfigurator.Controls
             graphics.SmoothingMode = SmoothingMode.AntiAlias;
             graphics.FillPath(Brushes.SteelBlue, _clientRectangle);
             graphics.DrawPath(Pens.Black, _clientRectangle);
-            using (var f = new Font(FontFamily.GenericSansSerif, 16))
+            using (var font = new Font(FontFamily.GenericSansSerif, 16))
             using (var format = new StringFormat { Alignment = StringAlignment.Center, LineAlignment = StringAlignment.Center })
             {
-                graphics.DrawString("Client", f, Brushes.Black, _clientRectangle.GetBounds(), format);
+                graphics.DrawString("Client", font, Brushes.Black, _clientRectangle.GetBounds(), format);
             }
             if (_clientLinesPath != null)
             {
@@ -229,7 +229,7 @@ namespace Neurotec.ClusterConfigurator.Controls
             
             var nodeY = server.Bottom + Spacing;
 
-            var maxNodeWidth = x;
+            var nodeX = x;
             int index = 0;
             // Order is main, spare, then extras. Union also drops duplicate controls, and nulls
             // are filtered out after it, so a missing main or spare leaves no gap.
@@ -238,9 +238,9 @@ namespace Neurotec.ClusterConfigurator.Controls
                 control.Top = nodeY;
                 // Nodes sit left to right under the server from its own left edge. With x = 5 and
                 // two 100-wide nodes, they land at 5 and 125, and usedWidth becomes 220.
-                control.Left = maxNodeWidth;
+                control.Left = nodeX;
                 usedWidth = Math.Max(control.Right - x, usedWidth);
-                maxNodeWidth = control.Right + Spacing;
+                nodeX = control.Right + Spacing;
                 AddLine(server, control);
                 // The first laid-out node (index 0) is the server's own main node, or its spare
                 // when there is no main; only the later ones get a remove button, and only for
@@ -412,7 +412,7 @@ namespace Neurotec.ClusterConfigurator.Controls
             toolTip.AutomaticDelay = 100;
             toolTip.AutoPopDelay = 5000;
             toolTip.InitialDelay = 100;
-            toolTip.ReshowDelay = Spacing;
+            toolTip.ReshowDelay = 20;
             //
             // ClusterViewControl
             //

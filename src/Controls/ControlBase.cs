@@ -149,7 +149,7 @@ namespace Neurotec.ClusterConfigurator.Controls
 				if( _state != value )
 				{
 					_state = value;
-					OnStateChaged();
+					OnStateChanged();
 				}
 			}
 		}
@@ -248,18 +248,18 @@ namespace Neurotec.ClusterConfigurator.Controls
 		{
 			if( oldModel != null )
 			{
-				oldModel.PropertyChanged -= OnModelPropetyChanged;
+				oldModel.PropertyChanged -= OnModelPropertyChanged;
 			}
 
 			_modelView = newModel;
 
 			if( newModel != null )
 			{
-				newModel.PropertyChanged += OnModelPropetyChanged;
+				newModel.PropertyChanged += OnModelPropertyChanged;
 			}
 		}
 
-		protected virtual void OnModelPropetyChanged( Object sender, PropertyChangedEventArgs e )
+		protected virtual void OnModelPropertyChanged( Object sender, PropertyChangedEventArgs e )
 		{
 			switch( e.PropertyName )
 			{
@@ -323,7 +323,7 @@ namespace Neurotec.ClusterConfigurator.Controls
 		{
 		}
 
-		protected virtual void OnStateChaged()
+		protected virtual void OnStateChanged()
 		{
 			Invalidate();
 		}
@@ -358,8 +358,8 @@ namespace Neurotec.ClusterConfigurator.Controls
 			Rectangle innerRect = new Rectangle( BorderSize, BorderSize, ( Width - BorderSize - BorderSize - 1 ), ( Height - BorderSize - BorderSize - 1 ) );
 			GraphicsPath innerRectPath = CreateRoundedRectPath( innerRect );
 
-			Rectangle outterRect = new Rectangle( 0, 0, Width - 1, Height - 1 );
-			GraphicsPath outerRectPath = CreateRoundedRectPath( outterRect );
+			Rectangle outerRect = new Rectangle( 0, 0, Width - 1, Height - 1 );
+			GraphicsPath outerRectPath = CreateRoundedRectPath( outerRect );
 
 			using( var backColorBrush = new SolidBrush( BackColor ) )
 			{

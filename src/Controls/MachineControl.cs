@@ -113,13 +113,13 @@ namespace Neurotec.ClusterConfigurator.Controls
             // Every item is added for both kinds of machine and then shown or hidden.
             // MenuItemClicked matches on the item text, so the captions here and the case labels
             // there must stay identical.
-            bool IsAccelerator = Target is AcceleratorMachine;
+            bool isAccelerator = Target is AcceleratorMachine;
             ToolStripItem item = menu.Items.Add("Remove machine", Resources.Delete);
             item.Enabled = _modelView.CanRemoveSelectedItem;
-            item.Visible = !IsAccelerator;
+            item.Visible = !isAccelerator;
             
             item = menu.Items.Add("Operating system");
-            item.Visible = !IsAccelerator;
+            item.Visible = !isAccelerator;
             // Add(string) returns a ToolStripMenuItem, which is what allows OS choices to hang off
             // it. The submenu gets its own click handler because the strip's ItemClicked fires
             // only for top-level items.
@@ -133,11 +133,11 @@ namespace Neurotec.ClusterConfigurator.Controls
                 mi.DropDownItems.Add("Mac OS X");
                 mi.DropDownItemClicked += new ToolStripItemClickedEventHandler(this.MenuItemClicked);
             }
-            item.Visible = !IsAccelerator;
+            item.Visible = !isAccelerator;
             item = menu.Items.Add("Download configuration");
-            item.Visible = IsAccelerator;
+            item.Visible = isAccelerator;
             item = menu.Items.Add("Upload configuration");
-            item.Visible = IsAccelerator;
+            item.Visible = isAccelerator;
             // A handler is added each time the menu is shown. The strip is passed in from the base
             // class, so whether handlers pile up depends on whether the base supplies a fresh
             // strip each time.
@@ -168,8 +168,8 @@ namespace Neurotec.ClusterConfigurator.Controls
                 }
                 else
                 {
-                    AcceleratorMachine amachine = machine as AcceleratorMachine;
-                    lblNodes.Text = String.Format("Accelerator type: {0}", amachine.AcceleratorType);
+                    AcceleratorMachine acceleratorMachine = machine as AcceleratorMachine;
+                    lblNodes.Text = String.Format("Accelerator type: {0}", acceleratorMachine.AcceleratorType);
                     // Hidden for accelerators, but nothing in this method makes them visible again
                     // if the target later becomes a plain machine.
                     lblSecondaryServers.Visible = false;

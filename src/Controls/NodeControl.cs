@@ -137,7 +137,7 @@ namespace Neurotec.ClusterConfigurator.Controls
             }
         }
 
-        private void MultipleNodeControlDragDrop(object sender, DragEventArgs e)
+        private void NodeControlDragDrop(object sender, DragEventArgs e)
         {
             ModelItem modelItem = TryGetDragData(e.Data);
             if (modelItem != null)
@@ -146,7 +146,7 @@ namespace Neurotec.ClusterConfigurator.Controls
             }
         }
 
-        private void MultipleNodeControlDragEnter(object sender, DragEventArgs e)
+        private void NodeControlDragEnter(object sender, DragEventArgs e)
         {
             e.Effect = DragDropEffects.None;
             ModelItem modelItem = TryGetDragData(e.Data);
@@ -285,7 +285,7 @@ namespace Neurotec.ClusterConfigurator.Controls
             this.btnRemove.UseVisualStyleBackColor = true;
             this.btnRemove.Click += new System.EventHandler(this.BtnRemoveClick);
             // 
-            // MultipleNodeControl
+            // NodeControl
             // 
             this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
             this.BackColor = System.Drawing.Color.Transparent;
@@ -295,10 +295,10 @@ namespace Neurotec.ClusterConfigurator.Controls
             this.Icon = ((System.Drawing.Image)(resources.GetObject("$this.Icon")));
             this.Icon2 = ((System.Drawing.Image)(resources.GetObject("$this.Icon2")));
             this.IsExpandable = false;
-            this.Name = "MultipleNodeControl";
+            this.Name = "NodeControl";
             this.ShowInfoText = true;
-            this.DragDrop += new System.Windows.Forms.DragEventHandler(this.MultipleNodeControlDragDrop);
-            this.DragEnter += new System.Windows.Forms.DragEventHandler(this.MultipleNodeControlDragEnter);
+            this.DragDrop += new System.Windows.Forms.DragEventHandler(this.NodeControlDragDrop);
+            this.DragEnter += new System.Windows.Forms.DragEventHandler(this.NodeControlDragEnter);
             this.MouseDown += new System.Windows.Forms.MouseEventHandler(NodeControlMouseDown);
             this.ResumeLayout(false);
 
