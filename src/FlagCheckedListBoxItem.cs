@@ -9,10 +9,10 @@ namespace Neurotec.ClusterConfigurator
 
 		public string caption;
 
-		public FlagCheckedListBoxItem(int v, string c)
+		public FlagCheckedListBoxItem(int value, string caption)
 		{
-			this.value = v;
-			this.caption = c;
+			this.value = value;
+			this.caption = caption;
 		}
 
 		public override string ToString()

@@ -186,11 +186,10 @@ namespace Neurotec.ClusterConfigurator.Forms
 				foreach (var item in checkedItems)
 				{
 					var files = new string[2];
-					var file = files;
 					openFileDialog.Title = string.Format("Select config for server {0}", item.Address);
 					if (openFileDialog.ShowDialog() == DialogResult.OK)
 					{
-						file[0] = openFileDialog.FileName;
+						files[0] = openFileDialog.FileName;
 					}
 
 					if (item.IncludeDb)
@@ -198,11 +197,11 @@ namespace Neurotec.ClusterConfigurator.Forms
 						openFileDialog.Title = string.Format("Select database for server {0}", item.Address);
 						if (openFileDialog.ShowDialog() == DialogResult.OK)
 						{
-							file[1] = openFileDialog.FileName;
+							files[1] = openFileDialog.FileName;
 						}
 					}
 
-					if (!string.IsNullOrEmpty(file[0]) || !string.IsNullOrEmpty(file[1]))
+					if (!string.IsNullOrEmpty(files[0]) || !string.IsNullOrEmpty(files[1]))
 					{
 						restoreFiles.Add(item, files);
 					}
@@ -373,7 +372,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 
 		private static void EndReadCallback(IAsyncResult asyncResult)
 		{
-			byte[] initbuffer = (byte[])asyncResult.AsyncState;
+			byte[] buffer = (byte[])asyncResult.AsyncState;
 			int bytesProcessed = _fileStream.EndRead(asyncResult);
 			_waitWriteEnd.WaitOne();
 			if (bytesProcessed == 0)
@@ -382,7 +381,7 @@ namespace Neurotec.ClusterConfigurator.Forms
 			}
 			else
 			{
-				_httpWebRequestStream.Write(initbuffer, 0, bytesProcessed);
+				_httpWebRequestStream.Write(buffer, 0, bytesProcessed);
 			}
 			_waitWriteEnd.ReleaseMutex();
 			_waitReadEnd.Set();
@@ -396,27 +395,27 @@ namespace Neurotec.ClusterConfigurator.Forms
 				const string BOUNDARY = "71vbmBJSHqSfOWSLj0ZxUkUNSO6MNRTcFKNxfsO1AaWZWWQDQghZROBp32bwZEaEaCaovb7PnhwToim6PxtX78YitKu1th5lNdFgEZoznE";
 				const string CONTENT_TYPE = "multipart/form-data; boundary=" + BOUNDARY;
 				_fileStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read, BUFFER_SIZE, FileOptions.SequentialScan);
-				string tcombuild1 = string.Format("--{1}{0}{2}content-disposition: form-data; name=\"file\"; filename=\"file\"{0}Content-Type: application/octet-stream{0}{0}", "\r\n", BOUNDARY, "");
-				string tcombuild2 = string.Format("{0}--{1}--{0}", "\r\n", BOUNDARY);
+				string header = string.Format("--{1}{0}{2}content-disposition: form-data; name=\"file\"; filename=\"file\"{0}Content-Type: application/octet-stream{0}{0}", "\r\n", BOUNDARY, "");
+				string footer = string.Format("{0}--{1}--{0}", "\r\n", BOUNDARY);
 				long lenPostData = 0;
-				lenPostData += tcombuild1.Length;
+				lenPostData += header.Length;
 				lenPostData += _fileStream.Length;
-				lenPostData += tcombuild2.Length;
+				lenPostData += footer.Length;
 				string url = string.Format(@"http://{0}/{1}", server, resource);
 				var uri = new Uri(url);
-				var htwrequest = (HttpWebRequest)HttpWebRequest.Create(uri);
+				var request = (HttpWebRequest)HttpWebRequest.Create(uri);
 				byte[] byteEncodedAuthenticationString = Encoding.ASCII.GetBytes(string.Format("{0}:{1}", user, password));
 				string base64EncodedAuthenticationString = Convert.ToBase64String(byteEncodedAuthenticationString);
-				htwrequest.Headers.Add("Authorization", "Basic " + base64EncodedAuthenticationString);
-				htwrequest.SendChunked = false;
-				htwrequest.ContentLength = lenPostData;
-				htwrequest.ContentType = CONTENT_TYPE;
-				htwrequest.Method = "POST";
-				htwrequest.AllowWriteStreamBuffering = false;
-				htwrequest.ReadWriteTimeout = 604800000;
-				htwrequest.Timeout = 604800000;
-				_httpWebRequestStream = htwrequest.GetRequestStream();
-				byte[] buffer = System.Text.Encoding.ASCII.GetBytes(tcombuild1);
+				request.Headers.Add("Authorization", "Basic " + base64EncodedAuthenticationString);
+				request.SendChunked = false;
+				request.ContentLength = lenPostData;
+				request.ContentType = CONTENT_TYPE;
+				request.Method = "POST";
+				request.AllowWriteStreamBuffering = false;
+				request.ReadWriteTimeout = 604800000;
+				request.Timeout = 604800000;
+				_httpWebRequestStream = request.GetRequestStream();
+				byte[] buffer = System.Text.Encoding.ASCII.GetBytes(header);
 				_httpWebRequestStream.Write(buffer, 0, buffer.Length);
 				_waitReadEnd = new AutoResetEvent(false);
 				_waitWriteEnd = new Mutex(false);
@@ -431,13 +430,13 @@ namespace Neurotec.ClusterConfigurator.Forms
 
 				_fileStream.Close();
 
-				buffer = System.Text.Encoding.ASCII.GetBytes(tcombuild2);
+				buffer = System.Text.Encoding.ASCII.GetBytes(footer);
 				_httpWebRequestStream.Write(buffer, 0, buffer.Length);
 				_httpWebRequestStream.Close();
 
-				System.Net.WebResponse webResponse = htwrequest.GetResponse();
+				System.Net.WebResponse webResponse = request.GetResponse();
 				Stream streamResponse = webResponse.GetResponseStream();
-				string txt = "";
+				string responseText = "";
 				buffer = new byte[BUFFER_SIZE];
 				while (true)
 				{
@@ -453,10 +452,10 @@ namespace Neurotec.ClusterConfigurator.Forms
 					}
 
 					char[] ch = System.Text.Encoding.ASCII.GetChars(buffer, 0, read);
-					txt += new string(ch);
+					responseText += new string(ch);
 				}
 				webResponse.Close();
-				if (txt.Contains("successful completed."))
+				if (responseText.Contains("successful completed."))
 				{
 					return 0;
 				}
@@ -744,11 +743,11 @@ namespace Neurotec.ClusterConfigurator.Forms
 
 		private class Config
 		{
-			public Config(string address, int port, bool db, string username, string password)
+			public Config(string address, int port, bool includeDb, string username, string password)
 			{
 				Address = address;
 				Port = port;
-				IncludeDb = db;
+				IncludeDb = includeDb;
 				UserName = username;
 				Password = password;
 			}
