@@ -99,8 +99,8 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 							messages.Add(new AdvisorMessage(MessageType.Error, "Postgres database is not supported on 64bit OS", server));
 						}
 					}
-					SecondaryServerInfo[] svservers = config.GetSecondaryServers(machine);
-					foreach (SecondaryServerInfo server in svservers)
+					SecondaryServerInfo[] secondaryServers = config.GetSecondaryServers(machine);
+					foreach (SecondaryServerInfo server in secondaryServers)
 					{
 						// A secondary server is reported through its primary's database, because
 						// the secondary carries no database of its own here.
@@ -293,7 +293,7 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 			foreach (MachineInfo machine in config.Machines)
 			{
 				ServerInfo[] pservers = config.GetPrimaryServers(machine);
-				SecondaryServerInfo[] svservers = config.GetSecondaryServers(machine);
+				SecondaryServerInfo[] secondaryServers = config.GetSecondaryServers(machine);
 
 				for (int i = 0; i < pservers.Length; i++)
 				{
@@ -361,9 +361,9 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 						}
 					}
 
-					for (int j = 0; j < svservers.Length; j++)
+					for (int j = 0; j < secondaryServers.Length; j++)
 					{
-						SecondaryServerInfo m2 = svservers[j];
+						SecondaryServerInfo m2 = secondaryServers[j];
 						if (m1.DeploymentAddress == m2.DeploymentAddress)
 						{
 							// The admin port must differ even for the primary's own backup.
@@ -402,12 +402,12 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 
 				// Secondaries on one machine are compared without an address check, unlike the
 				// primaries above.
-				for (int i = 0; i < svservers.Length; i++)
+				for (int i = 0; i < secondaryServers.Length; i++)
 				{
-					for (int j = i + 1; j < svservers.Length; j++)
+					for (int j = i + 1; j < secondaryServers.Length; j++)
 					{
-						SecondaryServerInfo m1 = svservers[i];
-						SecondaryServerInfo m2 = svservers[j];
+						SecondaryServerInfo m1 = secondaryServers[i];
+						SecondaryServerInfo m2 = secondaryServers[j];
 						if (m1.AdminListenPort == m2.AdminListenPort)
 						{
 							AdvisorMessage msg = new AdvisorMessage(MessageType.Error,

@@ -21,22 +21,22 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 		private AdvisorMessageCollection _log = new AdvisorMessageCollection(); //log messages
 		private AdvisorMessageCollection _errors = new AdvisorMessageCollection(); //error messages
 
-		private Messaging(MessageViewControl mw)
+		private Messaging(MessageViewControl messageView)
 		{
-			this._messageView = mw;
+			this._messageView = messageView;
 		}
 
 		/// <summary>
 		/// Must be called before Instance is used; until then Instance returns null. Calling it
 		/// again replaces the instance and drops all stored messages.
 		/// </summary>
-		public static void CreateInstance(MessageViewControl mw)
+		public static void CreateInstance(MessageViewControl messageView)
 		{
-			if (mw == null)
+			if (messageView == null)
 			{
 				throw new ArgumentNullException();
 			}
-			_instance = new Messaging(mw);
+			_instance = new Messaging(messageView);
 		}
 
 		public static Messaging Instance

@@ -380,24 +380,24 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 		{
 			foreach (string key in bats.Keys)
 			{
-				ItemType[] tmp = bats[key].ToArray();
+				ItemType[] types = bats[key].ToArray();
 
-				ItemType[] tmps = Array.FindAll(tmp, delegate(ItemType x) { return (x & ItemType.Server) == ItemType.Server; });
+				ItemType[] serverTypes = Array.FindAll(types, delegate(ItemType x) { return (x & ItemType.Server) == ItemType.Server; });
 				List<String> serverPrimary = new List<String>();
 				List<String> serverParallel = new List<String>();
 				List<String> serverSecondary = new List<String>();
 
-				ItemType[] tmpn = Array.FindAll(tmp, delegate(ItemType x) { return (x & ItemType.Node) == ItemType.Node; });
+				ItemType[] nodeTypes = Array.FindAll(types, delegate(ItemType x) { return (x & ItemType.Node) == ItemType.Node; });
 				List<String> nodeWorking = new List<String>();
 				List<String> nodeSpare = new List<String>();
 
-				for (int i = 0; i < tmps.Length; i++)
+				for (int i = 0; i < serverTypes.Length; i++)
 				{
-					if (tmps[i] == ItemType.PrimaryServer)
+					if (serverTypes[i] == ItemType.PrimaryServer)
 					{
 						serverPrimary.Add(String.Format("NClusterServer{0}", i + 1));
 					}
-					else if (tmps[i] == ItemType.ParallelServer)
+					else if (serverTypes[i] == ItemType.ParallelServer)
 					{
 						serverParallel.Add(String.Format("NClusterServer{0}", i + 1));
 					}
@@ -407,10 +407,10 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 					}
 				}
 
-				for (int i = 0; i < tmpn.Length; i++)
+				for (int i = 0; i < nodeTypes.Length; i++)
 				{
 					String name = String.Format("NClusterNode{0}", i + 1);
-					if (tmpn[i] == ItemType.SpareNode)
+					if (nodeTypes[i] == ItemType.SpareNode)
 					{
 						nodeSpare.Add(name);
 					}
@@ -799,8 +799,8 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 		private const string node_path = "{0}NClusterNode{1}{2}";
 		private const string node_filename = "NClusterNode.conf";
 
-		private const string series_path = "{0}NClusterServer{1}{2}";
-		private const string series_filename = "NClusterServer.conf";
+		private const string server_path = "{0}NClusterServer{1}{2}";
+		private const string server_filename = "NClusterServer.conf";
 
 		public static void SaveProject(ConfigurationInfo config, String fileName, Boolean isTemplate)
 		{
@@ -883,8 +883,8 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 					xproj.WriteStartElement("PrimaryServer");
 					String primaryDir = Path.Combine(fullPath, cluster.PrimaryServer.DeploymentAddress) + Path.DirectorySeparatorChar;
 					serverCount[primaryDir] = count = serverCount.ContainsKey(primaryDir) ? serverCount[primaryDir] + 1 : 1;
-					subDir = String.Format(series_path, primaryDir, count, Path.DirectorySeparatorChar);
-					value = String.Format("{0}" + series_filename, subDir, count);
+					subDir = String.Format(server_path, primaryDir, count, Path.DirectorySeparatorChar);
+					value = String.Format("{0}" + server_filename, subDir, count);
 
 					xproj.WriteAttributeString(XmlDeploymentAddrString, cluster.PrimaryServer.DeploymentAddress);
 					xproj.WriteAttributeString("Path", value.Remove(0, projPath.Length));
@@ -906,8 +906,8 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 					{
 						String sdir = Path.Combine(fullPath, secondaryServer.DeploymentAddress) + Path.DirectorySeparatorChar;
 						serverCount[sdir] = count = serverCount.ContainsKey(sdir) ? serverCount[sdir] + 1 : 1;
-						subDir = String.Format(series_path, sdir, count, Path.DirectorySeparatorChar);
-						value = String.Format("{0}" + series_filename, subDir);
+						subDir = String.Format(server_path, sdir, count, Path.DirectorySeparatorChar);
+						value = String.Format("{0}" + server_filename, subDir);
 						xproj.WriteStartElement("Server");
 						xproj.WriteAttributeString(XmlDeploymentAddrString, secondaryServer.DeploymentAddress);
 						xproj.WriteAttributeString("Path", value.Remove(0, projPath.Length));
@@ -1034,12 +1034,12 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 					var newProj = newProjReader.ReadToEnd();
 					newProjReader.Close();
 
-					String remove_res = RemoveOldFolders(oldProj, newProj, projPath, confDir);
-					if (remove_res != String.Empty)
+					String removeResult = RemoveOldFolders(oldProj, newProj, projPath, confDir);
+					if (removeResult != String.Empty)
 					{
 						throw new Exception(
 							String.Format("Failed to delete folowing directories {0}\nThese directories shoud be deleted manualy.",
-								remove_res));
+								removeResult));
 					}
 				}
 			}
@@ -1451,9 +1451,9 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 			var boundary = "----------------------------" + DateTime.Now.Ticks.ToString("x");
 			var request = (HttpWebRequest)WebRequest.Create(url);
 
-			var usernameBytes = Encoding.ASCII.GetBytes(String.Format("{0}:{1}", username, password));
-			var usernamePasswrodC = Convert.ToBase64String(usernameBytes);
-			request.Headers.Add("Authorization", "Basic " + usernamePasswrodC);
+			var credentialBytes = Encoding.ASCII.GetBytes(String.Format("{0}:{1}", username, password));
+			var encodedCredentials = Convert.ToBase64String(credentialBytes);
+			request.Headers.Add("Authorization", "Basic " + encodedCredentials);
 
 			request.ContentType = "multipart/form-data; boundary=" + boundary;
 			request.Method = "POST";
@@ -1500,10 +1500,10 @@ namespace Neurotec.ClusterConfigurator.Manipulation
 
 		public static string GetStringFromRemoteUri(string url, string username, string password)
 		{
-			var usernameBytes = Encoding.ASCII.GetBytes(String.Format("{0}:{1}", username, password));
-			var usernamePasswrodC = Convert.ToBase64String(usernameBytes);
+			var credentialBytes = Encoding.ASCII.GetBytes(String.Format("{0}:{1}", username, password));
+			var encodedCredentials = Convert.ToBase64String(credentialBytes);
 			var wc = new WebClient();
-			wc.Headers.Add("Authorization", "Basic " + usernamePasswrodC);
+			wc.Headers.Add("Authorization", "Basic " + encodedCredentials);
 			return wc.DownloadString(url);
 		}
 

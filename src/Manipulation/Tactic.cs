@@ -1484,10 +1484,10 @@ namespace Neurotec.ClusterConfigurator.Manipulation {
             string password = (e.Argument as string[])[2];
             // Three separate sequential GET requests over plain HTTP, using the given credentials.
             // The result order is relied on by DownloadAcceleratorConfiguration.
-            string settings1 = Project.GetStringFromRemoteUri(string.Format("http://{0}/config.php?get_server", url), userName, password);
-            string settings2 = Project.GetStringFromRemoteUri(string.Format("http://{0}/config.php?get_node", url), userName, password);
-            string settings3 = Project.GetStringFromRemoteUri(string.Format("http://{0}/config.php?get_settings", url), userName, password);
-            e.Result = new string[] {settings1, settings2, settings3};
+            string serverSettings = Project.GetStringFromRemoteUri(string.Format("http://{0}/config.php?get_server", url), userName, password);
+            string nodeSettings = Project.GetStringFromRemoteUri(string.Format("http://{0}/config.php?get_node", url), userName, password);
+            string advancedSettings = Project.GetStringFromRemoteUri(string.Format("http://{0}/config.php?get_settings", url), userName, password);
+            e.Result = new string[] {serverSettings, nodeSettings, advancedSettings};
         }
 
         private static string GetAcceleratorSettingsString(string url, string userName, string password) {
