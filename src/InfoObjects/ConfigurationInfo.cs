@@ -363,31 +363,31 @@ namespace Neurotec.ClusterConfigurator.InfoObjects
 
 		public SecondaryServerInfo[] GetSecondaryServers(MachineInfo machine)
 		{
-			List<SecondaryServerInfo> sss = new List<SecondaryServerInfo>();
+			List<SecondaryServerInfo> servers = new List<SecondaryServerInfo>();
 			foreach (ClusterInfo cluster in Clusters)
 			{
-				foreach (SecondaryServerInfo ss in cluster.SecondaryServerList)
+				foreach (SecondaryServerInfo server in cluster.SecondaryServerList)
 				{
-					if (Tactic.IsServerConnected(ss, machine))
+					if (Tactic.IsServerConnected(server, machine))
 					{
-						sss.Add(ss);
+						servers.Add(server);
 					}
 				}
 			}
-			return sss.ToArray();
+			return servers.ToArray();
 		}
 
 		public ServerInfo[] GetPrimaryServers(MachineInfo machine)
 		{
-			List<ServerInfo> sss = new List<ServerInfo>();
+			List<ServerInfo> servers = new List<ServerInfo>();
 			foreach (ClusterInfo cluster in Clusters)
 			{
 				if (Tactic.IsServerConnected(cluster.PrimaryServer, machine))
 				{
-					sss.Add(cluster.PrimaryServer);
+					servers.Add(cluster.PrimaryServer);
 				}
 			}
-			return sss.ToArray();
+			return servers.ToArray();
 		}
 
 		public int GetPrimaryServerCount(MachineInfo machine)
